@@ -80,15 +80,15 @@ public class AnimatedSpriteRenderer : MonoBehaviour {
     }
 
     /// <summary>
-    /// Stop only clears dir. The coroutine already waiting still fires, and Play sets dir back to
-    /// 1, so the animation keeps going.
+    /// Stop clears dir and cancels the step already waiting, so the frame stays as it is.
     /// </summary>
     public void Stop(){
         dir = 0;
+        if (nextCoroutine != null) StopCoroutine(nextCoroutine);
     }
 
     public void Reset(){
-        dir = 0;
+        Stop();
         n = 0;
         SetCader(0);
     }

@@ -11,7 +11,7 @@ public class AudioClipSet {
     /// clip is skipped while the object's AudioSource is still playing.
     /// </summary>
     public void Play(){
-        if (randomizer == null) randomizer = new Randomizer(0, audioClips.Length - 1);
+        if (randomizer == null) randomizer = new Randomizer(audioClips.Length);
         if (objBase.gameObject.GetComponent<AudioSource>() == null || !objBase.gameObject.GetComponent<AudioSource>().isPlaying) {
             objBase.playAudio(audioClips[randomizer.GetRandom()]);
         }

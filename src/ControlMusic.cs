@@ -19,7 +19,7 @@ public class ControlMusic : ObjectButton
 	{
 		bool isMuted = SoundManager.MANAGER.isMuted ();
 		if (isMuted != muted) {
-			SetState (!muted);
+			SetState (!isMuted);
 			muted = isMuted;
 		}
 	}

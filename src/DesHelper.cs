@@ -46,7 +46,7 @@ public class DesHelper
                 byte[] data = HexHelper.HexStringToByteArray ("32303830313933303033313231313801010400850B0335560005037265636861726765001D0332303037303130323132303630300006033030303030303031000F0331323334001003303033001103313233001203333831363431323433313435001303313030302E303000140332000131323334");
                 byte[] mac = CalculateMac (data, masterKey, terminalId);
                 string hexMac = HexHelper.ToHexString (mac);
-                if (hexMac != "BB 2F 9D 99")
+                if (hexMac != "BB2F9D99")
                 {
                         throw new ApplicationException ("MAC test failed");
                 }

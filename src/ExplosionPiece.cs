@@ -16,16 +16,16 @@ public class ExplosionPiece : ObjBase {
 		Vector3 pos = transform.position;
 		
 		if (pos.x > 400 || pos.x < -400) {
-			delete ();
+			Delete ();
 		}
 		if (pos.y > 600 || pos.y < -600) {
-			delete ();
+			Delete ();
 		}
 		
 		dTime += Time.deltaTime;
 		if (dTime >= lifeTime) {
 			dTime = 0;
-			delete ();
+			Delete ();
 		}
 	}
 

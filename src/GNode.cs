@@ -67,7 +67,7 @@ public class GNode {
 
 		if (node != null) {
 			
-			List<GNode> back = node.GetBack();
+			List<GNode> back = node.GetBack() != null ? new List<GNode>(node.GetBack()) : null;
 			List<GNode> next = node.GetNext();
 
 			if (back != null) {

@@ -536,11 +536,11 @@ public class Game : ObjBase
             {
                 if (mainCam.transform.childCount > 0)
                 {
-                    // SetParent takes children out of mainCam while this loop runs and i keeps
-                    // going up, so only every other child is moved.
-                    for (int i = 0; i < mainCam.transform.childCount; i++)
+                    // SetParent takes each child out of mainCam, so the first one is moved until
+                    // none is left.
+                    while (mainCam.transform.childCount > 0)
                     {
-                        GameObject child = mainCam.transform.GetChild(i).gameObject;
+                        GameObject child = mainCam.transform.GetChild(0).gameObject;
                         child.transform.SetParent(act_cam.transform);
                         child.transform.localPosition = new Vector3(0, 0, child.transform.localPosition.z);
                     }

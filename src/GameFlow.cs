@@ -127,6 +127,7 @@ public class GameFlow
 					}
 				}
 
+				tmp_count = 0;
 				List<RecordAction> gates_list = GetGatesList(location_from_id, next.location_id, null, null);
 				if(gates_list != null)
 				{
@@ -192,6 +193,7 @@ public class GameFlow
 
 	private static List<RecordAction> BuildPath()
 	{
+		tmp_count = 0;
 		RecordAction action_from = ACTIONS.GetFirstAction();
 		RecordAction action_to = ACTIONS.GetLastAction();
 
@@ -498,7 +500,7 @@ public class GameFlow
 			}
 		}
 
-		if(action.required_tool != ACTIONS.TOOL.NONE)
+		if(action.required_tool != ToolType.NONE)
 		{
 			RecordAction tool_action = ACTIONS.GetAction(action.required_tool);
 			if(tool_action != null)
@@ -695,7 +697,7 @@ public class GameFlow
 					action_required_ids_list.AddRange(action.activate_on_ids);
 				}
 				
-				if(action.required_tool != ACTIONS.TOOL.NONE)
+				if(action.required_tool != ToolType.NONE)
 				{
 					// This assumes an action exists for every required tool; otherwise it throws.
 					action_required_ids_list.Add(ACTIONS.GetAction(action.required_tool).id);

@@ -61,7 +61,7 @@ public class GameIAP : Game
 
 	private void PurchaseStart()
 	{
-		IAP.Purchase("mobi.smeshariki.worlds.full", PurchaseComplete);
+		IAP.Purchase(IAP.ID0, PurchaseComplete);
 	}
 	
 	//==================================================================================
@@ -70,7 +70,7 @@ public class GameIAP : Game
 	{
 		// Any result other than the full-game product id, including failure or cancel, goes to the
 		// fail menu.
-		if(result == "mobi.smeshariki.worlds.full")
+		if(result == IAP.ID0)
 		{
 			menuSuccess.SetProduct(result);
 

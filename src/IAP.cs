@@ -33,6 +33,7 @@ public class IAP : ObjBase {
 	
 	static IAPProcessor processor = null;
 	static Action<string> onPurchaseComplete = null;
+	static bool hack, phoophell;
 	
 	public static bool IsReady() {
 		return processor != null && processor.IsReady() && processor.GetProdicts() != null;

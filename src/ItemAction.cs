@@ -342,7 +342,7 @@ public class ItemAction : TouchObject {
     }
     //--------------------------------
     void SpendTool() {
-        if ((action != null) && (action.required_tool != ToolType.None)) {
+        if ((action != null) && (action.required_tool != ToolType.NONE)) {
             ACCOUNT.RemoveTool(action.required_tool);
             ACCOUNT.Save();
         }
@@ -407,7 +407,7 @@ public class ItemAction : TouchObject {
             }
         }
         if (action != null) {
-            if ((action.required_tool != ToolType.None) && (action.required_tool != tool)) {
+            if ((action.required_tool != ToolType.NONE) && (action.required_tool != tool)) {
                 return false;
             }
         }

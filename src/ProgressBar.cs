@@ -259,6 +259,12 @@ public class ProgressBar : ObjBase
         protoOff.SetActive(false);
     }
 
+    private void RedrawSprite(GameObject item)
+    {
+        foreach (SpriteTextureMap2D sprite in item.GetComponentsInChildren<SpriteTextureMap2D>())
+            sprite.Redraw();
+    }
+
     public float GetCount()
     {
         return currCount;
