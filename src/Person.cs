@@ -97,11 +97,12 @@ public class Person : ObjBase {
 	}
 
 	/// <summary>
-	/// Replaces any walk in progress; the old onArrive is dropped. A stunned person ignores it. The
-	/// node points are taken as world positions.
+	/// Replaces any walk in progress; the old onArrive is dropped. A stunned or hidden person ignores
+	/// it, so a person enabled later does not set off on an old walk. The node points are taken as
+	/// world positions.
 	/// </summary>
 	public void GoTo (List<Node> path, System.Action<Person> onArrive, List<AudioClip> steps, float delay = 0) {
-		if (path == null || path.Count == 0 || IsStunned()) {
+		if (path == null || path.Count == 0 || IsStunned() || !gameObject.activeInHierarchy) {
 			return;
 		}
 		this.path = path;

@@ -13,7 +13,6 @@ public class TouchObject : ObjBase {
 	public static readonly Vector2 NULL_VECTOR2 = new Vector2(float.MinValue, float.MinValue);
 
 	private static TouchObjectController controller = null;
-	private static int lock_count = 0;
 
 	public string onTapMessage;
 	public bool onTapMessageOn = true;
@@ -124,19 +123,12 @@ public class TouchObject : ObjBase {
 	}
 
 	//--------------------------------------------------------------
-	public static void Lock () {
-		lock_count++;
-	}
-
-	public static void Unlock () {
-		lock_count = Mathf.Max(0, lock_count - 1);
-	}
-
+	// The global touch lock is the interface's.
 	public static void ClearLock () {
-		lock_count = 0;
+		Interface.ClearLock();
 	}
 
 	public static bool IsLocked () {
-		return lock_count > 0;
+		return Interface.IsLocked();
 	}
 }

@@ -90,7 +90,8 @@ namespace UnityEngine
 				Resume(true);
 				foreach (var d in destroyQueue.Where(d => d.Value <= Time.time).ToArray()) { destroyQueue.Remove(d); DestroyNow(d.Key); }
 				foreach (AsyncOperation op in asyncLoads.ToArray())
-					if (op.Tick()) { asyncLoads.Remove(op); DoLoad(op.level, false); op.Done(); }
+					if (op.isDone) { asyncLoads.Remove(op); DoLoad(op.level, false); }
+					else if (op.Tick()) op.Done();
 				while (loadQueue.Count > 0)
 				{
 					var l = loadQueue[0];
@@ -280,7 +281,8 @@ namespace UnityEngine
 		public bool isDone { get; private set; }
 		public float progress { get; private set; }
 		internal AsyncOperation(string level) { this.level = level; isDone = level == null; progress = isDone ? 1 : 0; }
-		/// <summary>Progress rises 0.3 a frame up to 0.9; on the fourth frame the level is loaded (true).</summary>
+		/// <summary>Progress rises 0.3 a frame up to 0.9; on the fourth frame it is done (true), and the level is loaded at the
+		/// end of the next frame, so the loading scene sees it done once.</summary>
 		internal bool Tick()
 		{
 			progress = Math.Min(0.9f, 0.3f * ++frames);

@@ -1,0 +1,62 @@
+// Base of the tests: every test starts on a fresh stand-in engine, an empty data folder, no saved account in memory,
+// and a network that fails at once (the game's URLs go to a proxy on this machine where nothing listens).
+using System;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class EngineTest : IDisposable
+{
+	protected readonly string dataPath;
+
+	protected EngineTest ()
+	{
+		Host.Reset ();
+		Host.SceneLoader = null;
+		dataPath = Path.Combine (Path.GetTempPath (), "game-tests", Guid.NewGuid ().ToString ("N"));
+		Directory.CreateDirectory (dataPath);
+		Host.DataPath = dataPath;
+		WebRequest.DefaultWebProxy = new WebProxy ("http://127.0.0.1:9");
+		SetStatic (typeof (ACCOUNT), "_record", null);
+		SetStatic (typeof (BANNER), "recordAds", null);
+	}
+
+	public virtual void Dispose ()
+	{
+		Host.Reset ();
+		try { Directory.Delete (dataPath, true); } catch (IOException) { }
+	}
+
+	protected static void SetStatic (Type type, string field, object value)
+	{
+		type.GetField (field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue (null, value);
+	}
+
+	protected static object GetField (object obj, string field)
+	{
+		for (Type t = obj.GetType (); t != null; t = t.BaseType) {
+			FieldInfo f = t.GetField (field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f != null) {
+				return f.GetValue (obj);
+			}
+		}
+		throw new MissingFieldException (obj.GetType ().Name, field);
+	}
+
+	/// <summary>Steps frames (with a short real pause, for WWW's threads) until the condition holds; false when it never did within the seconds.</summary>
+	protected static bool RunUntil (Func<bool> condition, float seconds = 10)
+	{
+		for (float t = 0; t < seconds; t += 1f / 30f) {
+			if (condition ()) {
+				return true;
+			}
+			Host.Step ();
+			System.Threading.Thread.Sleep (1);
+		}
+		return condition ();
+	}
+}
