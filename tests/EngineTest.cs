@@ -23,6 +23,7 @@ public abstract class EngineTest : IDisposable
 		WebRequest.DefaultWebProxy = new WebProxy ("http://127.0.0.1:9");
 		SetStatic (typeof (ACCOUNT), "_record", null);
 		SetStatic (typeof (BANNER), "recordAds", null);
+		SetStatic (typeof (BANNER), "ieLoadAdsFromUrl", null);
 	}
 
 	public virtual void Dispose ()

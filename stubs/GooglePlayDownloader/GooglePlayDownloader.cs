@@ -1,6 +1,6 @@
-// Stand-in for the Google Play OBB Downloader plug-in. The expansion folder is "obb" under persistentDataPath on
-// Android (null elsewhere); an OBB is present when a file main.*.obb / patch.*.obb lies there. FetchOBB only records
-// the request (there is no Play store): a test places the file itself.
+// Stand-in for the Google Play OBB Downloader plug-in. On Android the expansion folder is "obb" under
+// persistentDataPath (null elsewhere); an OBB is present when a file main.*.obb / patch.*.obb lies there.
+// FetchOBB stands for the store's download, which completes at once with an empty main OBB.
 using System.IO;
 using UnityEngine;
 
@@ -25,6 +25,10 @@ public static class GooglePlayDownloader
 
 	public static void FetchOBB() {
 		FetchRequests++;
-		Debug.Log("GooglePlayDownloader.FetchOBB");
+		string folder = GetExpansionFilePath();
+		Debug.Log("GooglePlayDownloader.FetchOBB to " + folder);
+		if (folder == null) return;
+		Directory.CreateDirectory(folder);
+		File.WriteAllBytes(Path.Combine(folder, "main.1.obb"), new byte[0]);
 	}
 }

@@ -108,7 +108,7 @@ namespace UnityEngine.Purchasing
 			if (!StandardPurchasingModule.TestPays) { StoreRunner.Later(() => listener.OnPurchaseFailed(p, PurchaseFailureReason.PurchasingUnavailable)); return; }
 			p.transactionID = "GPA.TEST-" + (++transactions);
 			string json = "{\"orderId\":" + Q(p.transactionID) + ",\"productId\":" + Q(p.definition.storeSpecificId) + ",\"purchaseTime\":"
-				+ (DateTime.UtcNow.Ticks / 10000) + ",\"purchaseState\":0,\"purchaseToken\":" + Q(Guid.NewGuid().ToString("N")) + "}";
+				+ (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds + ",\"purchaseState\":0,\"purchaseToken\":" + Q(Guid.NewGuid().ToString("N")) + "}";
 			string payload = "{\"json\":" + Q(json) + ",\"signature\":\"\"}"; // a test purchase carries no signature
 			p.receipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":" + Q(p.transactionID) + ",\"Payload\":" + Q(payload) + "}";
 			StoreRunner.Later(() => listener.ProcessPurchase(new PurchaseEventArgs(p)));

@@ -78,7 +78,7 @@ public class iTween : MonoBehaviour
 			case "fade":
 				renderers = GetComponentsInChildren<Renderer>(true);
 				alphas = new float[renderers.Length];
-				for (int i = 0; i < renderers.Length; i++) alphas[i] = renderers[i].material.color.a;
+				for (int i = 0; i < renderers.Length; i++) alphas[i] = renderers[i].material != null ? renderers[i].material.color.a : 1f;
 				to.x = Convert.ToSingle(args["alpha"]);
 				break;
 			case "audio":
@@ -97,7 +97,7 @@ public class iTween : MonoBehaviour
 			case "scale": transform.localScale = v; break;
 			case "fade":
 				for (int i = 0; i < renderers.Length; i++) {
-					if (renderers[i] == null) continue;
+					if (renderers[i] == null || renderers[i].material == null) continue;
 					Color c = renderers[i].material.color;
 					c.a = alphas[i] + (to.x - alphas[i]) * e;
 					renderers[i].material.color = c;
