@@ -25,19 +25,8 @@ static class Program
 		WebRequest.DefaultWebProxy = new WebProxy ("http://127.0.0.1:9");
 		Console.WriteLine ("data folder: " + Host.DataPath + (File.Exists (Path.Combine (Host.DataPath, "0-account.xml")) ? " (saved account found)" : " (no saved account)"));
 
-		// The boot scene: the main camera, the ROOT object and the loading screen.
-		ObjectText txt = null, txtPercent = null;
-		Host.Build (() => {
-			GameObject cam = new GameObject ("Main Camera");
-			cam.tag = "MainCamera";
-			cam.AddComponent<Camera> ();
-			new GameObject ("ROOT").AddComponent<ROOT> ();
-			GameObject start = new GameObject ("START");
-			start.AddComponent<START> ();
-			txt = AddText (start, "txt");
-			txtPercent = AddText (start, "txt-percent");
-			new GameObject ("star").transform.SetParent (start.transform);
-		});
+		BootScene.Build ();
+		ObjectText txt = BootScene.Text, txtPercent = BootScene.Percent;
 
 		// Frames at 30 per second, in real time, so that the game's downloads have time to fail or finish.
 		string shown = null;
@@ -56,13 +45,6 @@ static class Program
 		Console.WriteLine ("data folder holds: " + string.Join (", ", Directory.GetFiles (Host.DataPath).Select (Path.GetFileName)));
 		Console.WriteLine (mainLoaded ? "main loaded at " + Time.time.ToString ("0.00") + " s" : "main was not loaded");
 		return mainLoaded ? 0 : 1;
-	}
-
-	static ObjectText AddText (GameObject parent, string name)
-	{
-		GameObject obj = new GameObject (name);
-		obj.transform.SetParent (parent.transform);
-		return obj.AddComponent<ObjectText> ();
 	}
 
 	// The text an ObjectText draws in the account's language.

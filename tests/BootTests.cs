@@ -10,26 +10,13 @@ public class BootTests : EngineTest
 	ObjectText txt, txtPercent;
 	string loaded;
 
-	// The host's part: the boot scene's camera, ROOT and the loading screen with its texts.
+	// The host's part: the start's boot scene.
 	void BuildBootScene ()
 	{
 		Host.SceneLoader = level => loaded = level;
-		Host.Build (() => {
-			new GameObject ("Main Camera") { tag = "MainCamera" }.AddComponent<Camera> ();
-			new GameObject ("ROOT").AddComponent<ROOT> ();
-			GameObject start = new GameObject ("START");
-			start.AddComponent<START> ();
-			txt = AddText (start, "txt");
-			txtPercent = AddText (start, "txt-percent");
-			new GameObject ("star").transform.SetParent (start.transform);
-		});
-	}
-
-	static ObjectText AddText (GameObject parent, string name)
-	{
-		GameObject obj = new GameObject (name);
-		obj.transform.SetParent (parent.transform);
-		return obj.AddComponent<ObjectText> ();
+		BootScene.Build ();
+		txt = BootScene.Text;
+		txtPercent = BootScene.Percent;
 	}
 
 	[Fact]
