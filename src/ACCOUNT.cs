@@ -126,12 +126,12 @@ public static class ACCOUNT
     }
 
     /// <summary>
-    /// Every version but FULL shows ads; FULL_ADS is a bought pack of money without the full
-    /// version.
+    /// WILD (free) and FULL_ADS (a bought pack of money without the full version) show ads; FULL
+    /// and LITE do not, and there purchases pass the parent-control menu first.
     /// </summary>
     public static bool IsAdsMode()
     {
-        return record.version != RecordAccount.Version.FULL;
+        return record.version == RecordAccount.Version.WILD || record.version == RecordAccount.Version.FULL_ADS;
     }
 
     public static long GetIAPAdsTime()

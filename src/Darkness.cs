@@ -90,6 +90,10 @@ public class Darkness : MonoBehaviour
 	{
 		gameObject.SetActive (true);
 		onComplete = onCompleteAction;
+		// A new fade replaces a pending one, whose wait would otherwise run this callback a second
+		// time, and cancels the hide a finished fade-down left for the next Update.
+		if (ieWait != null) StopCoroutine (ieWait);
+		toKill = false;
 
 		if (alfa >= maxAlpha) {
 			fadeUpComplete();
@@ -111,6 +115,7 @@ public class Darkness : MonoBehaviour
 	public void			fadeDown(System.Action onCompleteAction)
 	{
 		onComplete = onCompleteAction;
+		if (ieWait != null) StopCoroutine (ieWait);
 		
 		float lastAlfa = alfa;
 		alfa = 0.0f;
