@@ -1,6 +1,9 @@
-// Base of the tests: every test starts on a fresh stand-in engine, an empty data folder, no saved account in memory,
-// and a network that fails at once (the game's URLs go to a proxy on this machine where nothing listens).
+// Base of the tests: every test starts on a fresh stand-in engine, an empty data folder, the game's static fields as
+// they were at the start (so no saved account in memory), and a network that fails at once (the game's URLs go to a
+// proxy on this machine where nothing listens).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Net;
 using System.Reflection;
@@ -12,6 +15,7 @@ using Xunit;
 public abstract class EngineTest : IDisposable
 {
 	protected readonly string dataPath;
+	static Dictionary<FieldInfo, object> statics;
 
 	protected EngineTest ()
 	{
@@ -21,9 +25,14 @@ public abstract class EngineTest : IDisposable
 		Directory.CreateDirectory (dataPath);
 		Host.DataPath = dataPath;
 		WebRequest.DefaultWebProxy = new WebProxy ("http://127.0.0.1:9");
-		SetStatic (typeof (ACCOUNT), "_record", null);
-		SetStatic (typeof (BANNER), "recordAds", null);
-		SetStatic (typeof (BANNER), "ieLoadAdsFromUrl", null);
+		if (statics == null) {
+			statics = typeof (ACCOUNT).Assembly.GetTypes ().Where (t => !t.ContainsGenericParameters)
+				.SelectMany (t => t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				.Where (f => !f.IsLiteral && !f.IsInitOnly).ToDictionary (f => f, f => f.GetValue (null));
+		}
+		foreach (var field in statics) {
+			field.Key.SetValue (null, field.Value);
+		}
 	}
 
 	public virtual void Dispose ()
