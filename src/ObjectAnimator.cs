@@ -61,8 +61,8 @@ public class ObjectAnimator : TouchObject
 	}
 
 	/// <summary>
-	/// Rewinds to the end for backward play, otherwise to the start. dir 0 becomes forward. Resets
-	/// playCount, so counted repeats restart.
+	/// Rewinds to the end for backward play, otherwise to the start. dir 0 becomes forward. Counted
+	/// repeats go on counting; stopPlay resets playCount.
 	/// </summary>
 	public void startPlay()
 	{
@@ -90,7 +90,6 @@ public class ObjectAnimator : TouchObject
 			setSpeed(baseSpeed * speedRate * dir);
 			
 			GetComponent<Animation>().Play();
-			playCount = 0;
 			lastStartTime = Time.time;
 		}
 	}
@@ -103,6 +102,7 @@ public class ObjectAnimator : TouchObject
 		dir = 0;
 		anime.Stop();
 		activated = false;
+		playCount = 0;
 		if(onFinishAction != null)
 		{
 			onFinishAction();
@@ -158,7 +158,7 @@ public class ObjectAnimator : TouchObject
 	public void setPhase(float phase)
 	{
 		AnimationState state = anime[anime.clip.name];
-		float time = state.time * phase;
+		state.time = state.length * phase;
 	}
 	
 	public void setTime(float time)
@@ -268,9 +268,9 @@ public class ObjectAnimator : TouchObject
 								dir = 0;
 							}
 						}
-						if((dir > 0) && frontAndBack)
+						if((dir != 0) && frontAndBack)
 						{
-							dir = -1;
+							dir = -dir;
 						}
 					}
 					

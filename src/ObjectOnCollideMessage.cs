@@ -10,12 +10,12 @@ public class ObjectOnCollideMessage : ObjBase
 
     void OnCollisionEnter(Collision collision)
     {
-        // The message is sent only when ignoredNames has at least one entry, and only for
-        // colliders not named in it.
-        if (onCollisionMessage != null && ignoredNames != null && ignoredNames.Length > 0)
+        // The message is sent for every collider not named in ignoredNames (which may be
+        // empty or null).
+        if (onCollisionMessage != null)
         {
             bool flag = true;
-            for(int i = 0; i < ignoredNames.Length; i++)
+            for(int i = 0; ignoredNames != null && i < ignoredNames.Length; i++)
             {
                 if (ignoredNames[i] == collision.collider.name)
                 {

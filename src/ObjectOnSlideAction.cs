@@ -26,13 +26,14 @@ public class ObjectOnSlideAction : ObjBase
                 if (slideSize.x != 0 && Mathf.Abs(v2.x) >= Mathf.Abs(slideSize.x)
                     || slideSize.y != 0 && Mathf.Abs(v2.y) >= Mathf.Abs(slideSize.y))
                 {
-                    // startPos is kept, so this fires every frame the drag stays past the
-                    // threshold unless the object is deleted.
+                    // startPos is cleared, so the next frame's touch starts a new drag and this
+                    // fires once per slideSize.
                     SendMessage(onSlideMessage);
                     if (onSlideAction != null)
                         onSlideAction();
                     if (onSlideDestroy)
                         Delete();
+                    startPos = TouchObject.NULL_VECTOR2;
                 }
             }
             else

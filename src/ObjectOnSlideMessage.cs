@@ -29,15 +29,15 @@ public class ObjectOnSlideMessage : TouchObject
                     // angle between tap and slide
                     float angle = Mathf.Atan2(v2.y, v2.x) * 180 / Mathf.PI;
 
-                    // Atan2 gives -180..180 degrees, and differences above 180 are reduced by 180.
+                    // Atan2 gives -180..180 degrees; a difference above 180 is taken the short way round.
                     float angleCheck = Mathf.Abs(slideDirection - angle);
                     if (angleCheck > 180)
-                        angleCheck -= 180;
+                        angleCheck = 360 - angleCheck;
                     if (angleCheck < 45)
                     {
-                        // Adds the whole offset from the first touch each frame, not the step. For
-                        // example, holding 60 away with length 100 fires on the second frame.
-                        dslide += v2.magnitude;
+                        // The length is the offset from the first touch, so holding still adds
+                        // nothing.
+                        dslide = v2.magnitude;
                         if (dslide >= toActionLength)
                         {
                             SendMessage(onSlideMessage);

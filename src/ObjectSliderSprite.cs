@@ -138,22 +138,24 @@ public class ObjectSliderSprite : TouchObject {
 	GameObject getSlide(int n){
 
 		GameObject ret = null;
-		// The picture name is slideName followed by the index, for example "none2" for slide 2.
-		string objName = slideName + n.ToString ();
+		// The picture name is slideName followed by the index, for example "none2.png" for slide 2.
+		string objName = slideName + n.ToString () + ".png";
 
 
 		GameObject obj = new GameObject();
+		obj.AddComponent<MeshRenderer>();
 		obj.GetComponent<Renderer>().sharedMaterial = mat;
 		obj.AddComponent<SpriteTextureMap2D>();
 		SpriteTextureMap2D mFilter = obj.GetComponent<SpriteTextureMap2D>();
 		mFilter.setPictureName(objName);
 	
 		if (obj.GetComponent<MeshFilter>().mesh != null) {
-			// The configured temporary object is cloned at this position and becomes the child,
-			// while the template itself stays in the scene.
+			// The configured temporary object is cloned at this position and becomes the child;
+			// the template itself is then removed.
 			ret = Instantiate (obj, transform.position, transform.rotation) as GameObject;
 			ret.transform.parent = transform;
 		}
+		DestroyImmediate (obj);
 		return ret;
 	}
 

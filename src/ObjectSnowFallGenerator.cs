@@ -46,7 +46,7 @@ public class ObjectSnowFallGenerator : TouchObject {
 		// The random factor multiplies the copied prototype scale and does not replace it.
 		obj.transform.localScale *= Random.Range (scaleMin, scaleMax);
 		float t = Random.Range (moveTimeMin, moveTimeMax);
-		iTween.MoveTo (obj, iTween.Hash ("position", obj.transform.position + moveVector, "time", t, 
+		iTween.MoveTo (obj, iTween.Hash ("position", obj.transform.localPosition + moveVector, "time", t, 
 										 "easetype", "linear", "islocal", true, 
 										 "oncomplete", "onMoveComplete", "oncompletetarget", gameObject,
 										"oncompleteparams", obj));

@@ -26,10 +26,11 @@ public class ObjectTarget : TouchObject {
 			transform.localScale = myScale;
 		} else {
 			transform.localScale = startScale;
-			// After a touch, isScaled stays true, so later touches and hits no longer enlarge it.
+			// While touched, isScaled stays true, so a held touch enlarges it only once.
 			if (!isTouched){
 				isScaled = false;
 			}
+			isTouched = false;
 		}
 	}
 
