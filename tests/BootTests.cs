@@ -23,7 +23,7 @@ public class BootTests : EngineTest
 	public void BootCreatesTheAccountThenLoadsItAndStartsTheServices ()
 	{
 		BuildBootScene ();
-		Assert.True (RunUntil (() => File.Exists (Path.Combine (dataPath, "mobi.fenvanex.worlds.ads"))), "ads config: defaults saved");
+		Assert.True (RunUntil (() => File.Exists (Path.Combine (dataPath, AdsFileName))), "ads config: defaults saved");
 		Assert.True (File.Exists (Path.Combine (dataPath, "0-account.xml")));
 		Assert.Contains (". . . . . . BANNER data load complete: FAIL", Host.Log);
 		Assert.Contains ("DARKNESS-X", ObjBase.Root.transform.Cast<Transform> ().Select (t => t.name));

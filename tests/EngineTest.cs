@@ -41,6 +41,11 @@ public abstract class EngineTest : IDisposable
 		try { Directory.Delete (dataPath, true); } catch (IOException) { }
 	}
 
+	/// <summary>The name of the saved ads config in the data folder.</summary>
+	protected static string AdsFileName {
+		get { return (string)typeof (BANNER).GetProperty ("AdsFileName", BindingFlags.Static | BindingFlags.NonPublic).GetValue (null); }
+	}
+
 	protected static void SetStatic (Type type, string field, object value)
 	{
 		type.GetField (field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue (null, value);

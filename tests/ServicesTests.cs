@@ -68,7 +68,7 @@ public class ServicesTests : EngineTest
 
 	static void SaveAdsConfig (params RecordAdsData[] ads)
 	{
-		XMLStoreClass.SaveToEncrypted (new RecordAds { ads = ads }, "mobi.fenvanex.worlds.ads");
+		XMLStoreClass.SaveToEncrypted (new RecordAds { ads = ads }, AdsFileName);
 	}
 
 	/// <summary>An HTTP proxy on 127.0.0.1: answers GET/POST by absolute URL (null: 404) and refuses CONNECT (https) with 502.
@@ -160,7 +160,7 @@ public class ServicesTests : EngineTest
 		Assert.Equal ("IAP Fail {value=server echo failed}", FlurryAnalytics.Instance.Events.Single ());
 		using (Proxy server = EchoServer ()) {
 			result = "none";
-			IAP.Purchase ("mobi.fenvanex.worlds.9", id => result = id);
+			IAP.Purchase ("unknown.product", id => result = id);
 			Assert.True (Await (() => result != "none"));
 			Assert.Null (result);
 			Assert.Contains ("GET http://server.example/echo.php", server.Seen);
@@ -200,7 +200,7 @@ public class ServicesTests : EngineTest
 		Host.Run (1);
 		Assert.Contains ("UnityPurchasing.RestoreTransactions", Host.Log);
 		Assert.Equal ("none", result); // the store restored nothing, and the restore answer is not passed on
-		IAP.RestorePurchase ("mobi.fenvanex.worlds.9", id => result = id);
+		IAP.RestorePurchase ("unknown.product", id => result = id);
 		Assert.Null (result);
 	}
 
@@ -208,7 +208,7 @@ public class ServicesTests : EngineTest
 	public void IAP_ButtonShowsCountAndPrice_TapCallsActionUnlessLocked ()
 	{
 		Assert.Equal ("$2.99", IAP.GetProductPrice (IAP.ID3)); // default before the store is ready
-		Assert.Null (IAP.GetProductPrice ("mobi.fenvanex.worlds.9"));
+		Assert.Null (IAP.GetProductPrice ("unknown.product"));
 		Boot ();
 		Assert.True (Await (IAP.IsReady));
 		ButtonIAP button = null;
@@ -239,9 +239,9 @@ public class ServicesTests : EngineTest
 			Assert.True (Await (() => BANNER.IsVisible ()));
 			Assert.Contains ("CONNECT www.data.example:443", server.Seen); // the https config URL is tried (and refused)
 		}
-		string saved = File.ReadAllText (Path.Combine (dataPath, "mobi.fenvanex.worlds.ads"));
+		string saved = File.ReadAllText (Path.Combine (dataPath, AdsFileName));
 		Assert.DoesNotContain ("RecordAds", saved);
-		RecordAds back = (RecordAds)XMLStoreClass.LoadFromEncrypted (typeof (RecordAds), "mobi.fenvanex.worlds.ads");
+		RecordAds back = (RecordAds)XMLStoreClass.LoadFromEncrypted (typeof (RecordAds), AdsFileName);
 		Assert.Equal ("YOUR_ANDROID_ADMOB_BANNER_ID", back.ads[0].id_Android_banner);
 		Assert.IsType<BannerMy> (BANNER.providerMyAds);
 		Assert.IsType<BannerUnityAds> (BANNER.providerUnityAds);
@@ -498,7 +498,7 @@ public class ServicesTests : EngineTest
 		File.Delete (Path.Combine (dataPath, "other-apps.xml"));
 		NewSession ();
 		got = GetApps ();
-		Assert.Equal (new[] { "mobi.fenvanex.cuisine", "mobi.fenvanex.dreams", "mobi.fenvanex.wishes" }, got.Key.apps.Select (a => a.app_id));
+		Assert.Equal (RecordApps.appsLocal.Select (a => a.app_id), got.Key.apps.Select (a => a.app_id));
 		Assert.All (got.Value, Assert.Null);
 	}
 
