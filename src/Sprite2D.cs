@@ -34,23 +34,10 @@ public class Sprite2D : MonoBehaviour
 	public void UpdateMesh ()
 	{
 		Texture tex = GetComponent<Renderer> ().sharedMaterial.mainTexture;
-		Vector2 s = Size;
 		Rect r = textureCoords;
-		if (mesh == null) {
-			mesh = new Mesh ();
-			GetComponent<MeshFilter> ().sharedMesh = mesh;
-		}
-		mesh.Clear ();
-		mesh.vertices = new Vector3[] {
-			new Vector3 (-s.x / 2, -s.y / 2, 0), new Vector3 (s.x / 2, -s.y / 2, 0),
-			new Vector3 (-s.x / 2, s.y / 2, 0), new Vector3 (s.x / 2, s.y / 2, 0)
-		};
 		// UV rows run upwards, so the rect's top edge in pixels becomes its upper v.
-		float u0 = r.xMin / tex.width, u1 = r.xMax / tex.width;
-		float v0 = 1 - r.yMax / tex.height, v1 = 1 - r.yMin / tex.height;
-		mesh.uv = new Vector2[] {new Vector2 (u0, v0), new Vector2 (u1, v0), new Vector2 (u0, v1), new Vector2 (u1, v1)};
-		mesh.triangles = new int[] {0, 2, 1, 2, 3, 1};
-		mesh.RecalculateBounds ();
+		Rect uv = new Rect (r.xMin / tex.width, 1 - r.yMax / tex.height, r.width / tex.width, r.height / tex.height);
+		mesh = SpriteTextureMap2D.buildQuad (gameObject, mesh, Size, uv);
 	}
 
 	/// <summary>

@@ -28,22 +28,31 @@ public class SpriteTextureMap2D : MonoBehaviour
 		}
 		pictureName = pic;
 		size = item.GetTextureSize ();
+		mesh = buildQuad (gameObject, mesh, size, item.uv);
+	}
+
+	/// <summary>
+	/// A quad of the size, centred, showing the uv rect; made in a new mesh of the object's own
+	/// when mesh is null.
+	/// </summary>
+	public static Mesh buildQuad (GameObject obj, Mesh mesh, Vector2 size, Rect uv)
+	{
 		if (mesh == null) {
 			mesh = new Mesh ();
-			GetComponent<MeshFilter> ().sharedMesh = mesh;
+			obj.GetComponent<MeshFilter> ().sharedMesh = mesh;
 		}
 		mesh.Clear ();
 		mesh.vertices = new Vector3[] {
 			new Vector3 (-size.x / 2, -size.y / 2, 0), new Vector3 (size.x / 2, -size.y / 2, 0),
 			new Vector3 (-size.x / 2, size.y / 2, 0), new Vector3 (size.x / 2, size.y / 2, 0)
 		};
-		Rect uv = item.uv;
 		mesh.uv = new Vector2[] {
 			new Vector2 (uv.xMin, uv.yMin), new Vector2 (uv.xMax, uv.yMin),
 			new Vector2 (uv.xMin, uv.yMax), new Vector2 (uv.xMax, uv.yMax)
 		};
 		mesh.triangles = new int[] {0, 2, 1, 2, 3, 1};
 		mesh.RecalculateBounds ();
+		return mesh;
 	}
 
 	public string getPictureName ()
