@@ -19,10 +19,6 @@ public class BagController : TouchObject {
 	private Vector2 dragPoint;
 	private bool wasTouch = false;
 
-	void Start () {
-		Check();
-	}
-
 	public void SetOn () {
 		Check();
 		panel.SetActive(true);

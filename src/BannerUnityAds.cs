@@ -21,12 +21,6 @@ public class BannerUnityAds : BANNER {
 		return Advertisement.IsReady(placementId);
 	}
 
-	public override void requestRewardedVideo () 
-	{
-		// Nothing to load by hand; only the request is noted.
-		videoRequested = true;
-	}
-
 	public override void showRewardedVideo (Action<int> onComplete) 
 	{
 		videoRequested = false;

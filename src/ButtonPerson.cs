@@ -9,18 +9,16 @@ public class ButtonPerson : TouchObject {
 	public System.Action<Person.PersType> onTap;
 
 	private bool selected = false;
-	private bool isEnabled = true;
 
 	public bool IsSelected () {
 		return selected;
 	}
 
 	public bool IsEnabled () {
-		return isEnabled;
+		return gameObject.activeSelf;
 	}
 
 	public void SetEnabled (bool enabled) {
-		isEnabled = enabled;
 		gameObject.SetActive(enabled);
 	}
 

@@ -7,10 +7,6 @@ public class StringLocalized
     public string en;
     public string ru;
 
-    public StringLocalized()
-    {
-    }
-
     /// <summary>
     /// Russian gives ru, other languages en; ru also stands in when en is missing.
     /// </summary>

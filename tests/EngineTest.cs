@@ -1,6 +1,7 @@
-// Base of the tests: every test starts on a fresh stand-in engine, an empty data folder, the game's static fields as
-// they were at the start (so no saved account in memory), and a network that fails at once (the game's URLs go to a
-// proxy on this machine where nothing listens).
+// Base of the tests: every test starts on a fresh stand-in engine, an empty data folder, the static fields of the game
+// and of the billing, ad and notification stand-ins as they were at the start (so no saved account in memory and a
+// store that answers unpaid), and a network that fails at once (the game's URLs go to a proxy on this machine where
+// nothing listens).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +27,9 @@ public abstract class EngineTest : IDisposable
 		Host.DataPath = dataPath;
 		WebRequest.DefaultWebProxy = new WebProxy ("http://127.0.0.1:9");
 		if (statics == null) {
-			statics = typeof (ACCOUNT).Assembly.GetTypes ().Where (t => !t.ContainsGenericParameters)
+			Type[] owners = { typeof (ACCOUNT), typeof (UnityEngine.Purchasing.StandardPurchasingModule),
+				typeof (GoogleMobileAds.Api.MobileAds), typeof (UnityEngine.Advertisements.Advertisement), typeof (UTNotifications.Manager) };
+			statics = owners.SelectMany (o => o.Assembly.GetTypes ()).Where (t => !t.ContainsGenericParameters)
 				.SelectMany (t => t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				.Where (f => !f.IsLiteral && !f.IsInitOnly).ToDictionary (f => f, f => f.GetValue (null));
 		}

@@ -21,8 +21,6 @@ namespace UnityEngine.Advertisements
 		public static bool isSupported {
 			get { string p = Application.platform.ToString(); return p == "Android" || p == "IPhonePlayer" || p.EndsWith("Editor"); }
 		}
-		public static bool isInitialized { get { return runner != null; } }
-		public static bool isShowing { get { return runner != null && runner.showing != null; } }
 
 		public static void Initialize(string gameId, bool testMode = false) {
 			Debug.Log("UnityAds.Initialize " + gameId + " test=" + testMode + " supported=" + isSupported);

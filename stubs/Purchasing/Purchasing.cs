@@ -47,7 +47,6 @@ namespace UnityEngine.Purchasing
 		public bool availableToPurchase { get; private set; }
 		public string receipt { get; internal set; }
 		public string transactionID { get; internal set; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 		internal Product(ProductDefinition d) { definition = d; metadata = new ProductMetadata("$0.99"); availableToPurchase = true; }
 		public override string ToString() { return definition.id; }
 	}

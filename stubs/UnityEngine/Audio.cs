@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AudioClip, AudioSource (silent, but timed: isPlaying lasts the clip length, scaled by pitch), AudioListener.
+// Stand-in for the Unity engine: AudioClip, AudioSource (silent, but timed: isPlaying lasts the clip length, scaled by pitch).
 using System;
 
 namespace UnityEngine
@@ -47,5 +47,4 @@ namespace UnityEngine
 	}
 
 	/// <summary>Nothing is heard; scenes may carry one.</summary>
-	public class AudioListener : Behaviour { }
 }

@@ -9,7 +9,7 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public float nearClipPlane = 0.3f;
 		float aspectSet = -1;
 
 		/// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>

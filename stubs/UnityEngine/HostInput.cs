@@ -76,7 +76,7 @@ namespace UnityEngine
 				live[i] = t;
 			}
 			for (int i = 0; i < 3; i++) Input.pressed[i] = Input.released[i] = false;
-			Input.keysDown.Clear(); Input.keysUp.Clear();
+			Input.keysDown.Clear();
 
 			var used = new HashSet<string>();
 			int n = 0;
@@ -117,7 +117,7 @@ namespace UnityEngine
 			{
 				var key = (KeyCode)e.id;
 				if (e.down && Input.keys.Add(key)) Input.keysDown.Add(key);
-				else if (!e.down && Input.keys.Remove(key)) Input.keysUp.Add(key);
+				else if (!e.down) Input.keys.Remove(key);
 			}
 		}
 	}

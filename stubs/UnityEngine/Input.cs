@@ -28,7 +28,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<Touch> live = new List<Touch>();
 		internal static readonly bool[] held = new bool[3], pressed = new bool[3], released = new bool[3];
-		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 
 		public static Touch[] touches => live.ToArray();
 		public static int touchCount => live.Count;
@@ -39,16 +39,14 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => pressed[button];
 		public static bool GetMouseButtonUp(int button) => released[button];
 
-		public static bool GetKey(KeyCode key) => keys.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
 
 		public static Vector3 acceleration { get; internal set; }
 		public static DeviceOrientation deviceOrientation { get; internal set; }
 
 		internal static void Clear()
 		{
-			live.Clear(); keys.Clear(); keysDown.Clear(); keysUp.Clear();
+			live.Clear(); keys.Clear(); keysDown.Clear();
 			for (int i = 0; i < 3; i++) held[i] = pressed[i] = released[i] = false;
 			mousePosition = Vector3.zero;
 			acceleration = Vector3.zero;

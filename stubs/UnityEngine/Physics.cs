@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Ray, RaycastHit, Physics (raycasts, contact messages), Collider, BoxCollider, SphereCollider, Rigidbody, Collision.
+// Stand-in for the Unity engine: Ray, RaycastHit, Physics (raycasts, contact messages), Collider, BoxCollider, Rigidbody, Collision.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -123,32 +123,6 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Radius scaled by the largest axis of lossyScale, as Unity does.</summary>
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-
-		Vector3 WorldCenter => transform.TransformPoint(center);
-		float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
-		public override Bounds bounds => new Bounds(WorldCenter, Vector3.one * 2 * WorldRadius);
-
-		internal override bool Hit(Ray ray, float maxDistance, out RaycastHit hit)
-		{
-			hit = default(RaycastHit);
-			Vector3 m = ray.origin - WorldCenter;
-			float r = WorldRadius, b = Vector3.Dot(m, ray.direction), c = Vector3.Dot(m, m) - r * r;
-			if (c <= 0) return false;
-			float disc = b * b - c;
-			if (disc < 0) return false;
-			float t = -b - (float)Math.Sqrt(disc);
-			if (t < 0 || t > maxDistance) return false;
-			Vector3 p = ray.GetPoint(t);
-			hit = new RaycastHit { collider = this, distance = t, point = p, normal = (p - WorldCenter).normalized };
-			return true;
-		}
-	}
-
 	/// <summary>Integrates velocity, forces and gravity every frame (Host.Step) unless kinematic or asleep.</summary>
 	public class Rigidbody : Component
 	{
@@ -173,7 +147,6 @@ namespace UnityEngine
 
 		public void Sleep() { sleeping = true; velocity = Vector3.zero; }
 		public void WakeUp() => sleeping = false;
-		public bool IsSleeping() => sleeping;
 
 		internal override void EngineUpdate()
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Canvas, UnityEngine.UI (Graphic, Text, Image, RawImage, Button), UnityEngine.Events, UnityEngine.EventSystems.
+// Stand-in for the Unity engine: Canvas, UnityEngine.UI (Graphic, Text, Image, RawImage), UnityEngine.Events, UnityEngine.EventSystems.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -48,11 +48,6 @@ namespace UnityEngine.UI
 	}
 
 	/// <summary>Clicks come from code or a test: onClick.Invoke().</summary>
-	public class Button : MonoBehaviour
-	{
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
-		[Serializable] public class ButtonClickedEvent : UnityEvent { }
-	}
 }
 
 namespace UnityEngine.EventSystems

@@ -11,7 +11,6 @@ namespace UnityEngine.Video
 	{
 		public ulong frameCount = 30;
 		public double frameRate = 30;
-		public string originalPath = "";
 		public double length => frameRate > 0 ? frameCount / frameRate : 0;
 	}
 
