@@ -34,9 +34,7 @@ public class Sprite2D : MonoBehaviour
 	public void UpdateMesh ()
 	{
 		Texture tex = GetComponent<Renderer> ().sharedMaterial.mainTexture;
-		Rect r = textureCoords;
-		// UV rows run upwards, so the rect's top edge in pixels becomes its upper v.
-		Rect uv = new Rect (r.xMin / tex.width, 1 - r.yMax / tex.height, r.width / tex.width, r.height / tex.height);
+		Rect uv = TextureMapPlist.pixelsToUV (textureCoords, new Vector2 (tex.width, tex.height));
 		mesh = SpriteTextureMap2D.buildQuad (gameObject, mesh, Size, uv);
 	}
 

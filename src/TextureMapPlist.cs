@@ -34,12 +34,19 @@ public class TextureMapPlist
 				if (f.Length >= 7) {
 					item.spriteSize = new Vector2 (int.Parse (f [5]), int.Parse (f [6]));
 				}
-				// UV rows run upwards, so the rect's top edge in pixels becomes its upper v.
-				item.uv = new Rect (item.rect.x / texSize.x, 1 - item.rect.yMax / texSize.y,
-					item.rect.width / texSize.x, item.rect.height / texSize.y);
+				item.uv = pixelsToUV (item.rect, texSize);
 				items [item.name] = item;
 			}
 		}
+	}
+
+	/// <summary>
+	/// UV rect of a rect in texture pixels from the top-left. UV rows run upwards, so the rect's top
+	/// edge in pixels becomes its upper v.
+	/// </summary>
+	public static Rect pixelsToUV (Rect r, Vector2 texSize)
+	{
+		return new Rect (r.x / texSize.x, 1 - r.yMax / texSize.y, r.width / texSize.x, r.height / texSize.y);
 	}
 
 	public string getPlistFileName ()
