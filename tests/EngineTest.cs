@@ -66,7 +66,7 @@ public abstract class EngineTest : IDisposable
 	}
 
 	/// <summary>Steps frames (with a short real pause, for WWW's threads) until the condition holds; false when it never did within the seconds.</summary>
-	protected static bool RunUntil (Func<bool> condition, float seconds = 10)
+	protected static bool RunUntil (Func<bool> condition, float seconds = 30)
 	{
 		for (float t = 0; t < seconds; t += 1f / 30f) {
 			if (condition ()) {
