@@ -9,8 +9,6 @@ using Xunit;
 
 public abstract class SceneObjectDisplayTest : SceneObjectTest
 {
-	protected static void UnderRoot (Component c) => c.transform.SetParent (ObjBase.Root.transform);
-
 	protected static AudioClip Sound (string name) => new AudioClip { name = name };
 
 	protected static AnimationClip Clip (string name, float length = 1) => new AnimationClip { name = name, length = length };

@@ -58,7 +58,7 @@ public class SceneObjectFlightTests : SceneObjectTest
 	public void JetRepeatsFromItsOriginFadingUntilStopped ()
 	{
 		ObjectJet jet = Make<ObjectJet> ("jet", j => {
-			j.transform.SetParent (ObjBase.Root.transform);
+			UnderRoot (j);
 			j.gameObject.AddComponent<MeshRenderer> ().sharedMaterial = new Material ();
 			j.angleFrom = 0;
 			j.angleTo = 90;

@@ -10,7 +10,7 @@ public class SceneObjectMessageTests : SceneObjectTest
 {
 	/// <summary>Made under Root, where game messages reach it.</summary>
 	static T Rooted<T> (string name, Action<T> set) where T : Component
-		=> Make<T> (name, c => { c.transform.SetParent (ObjBase.Root.transform); set (c); });
+		=> Make<T> (name, c => { UnderRoot (c); set (c); });
 
 	static T Tappable<T> (string name, Action<T> set) where T : Component
 		=> Make<T> (name, c => { c.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 50; set (c); });
@@ -37,7 +37,7 @@ public class SceneObjectMessageTests : SceneObjectTest
 	public void GeneratorThrowsAtRandomIntervalsUntilTappedOff ()
 	{
 		ObjectMessageGenerator gen = Tappable<ObjectMessageGenerator> ("generator", g => {
-			g.transform.SetParent (ObjBase.Root.transform);
+			UnderRoot (g);
 			g.messageToStart = "go";
 			g.messageToThrow = "tick";
 		});
@@ -121,7 +121,7 @@ public class SceneObjectMessageTests : SceneObjectTest
 	public void SetGeneratorStartsOnItsMessageAndThrowsTheSetInTurn ()
 	{
 		ObjectMessageSetGenerator gen = Tappable<ObjectMessageSetGenerator> ("set", g => {
-			g.transform.SetParent (ObjBase.Root.transform);
+			UnderRoot (g);
 			g.messagesToThrow = new[] { "a", "b", "c" };
 			g.minDT = g.maxDT = 1;
 			g.messageToStart = "go";

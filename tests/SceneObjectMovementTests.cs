@@ -8,9 +8,6 @@ using Xunit;
 
 public abstract class SceneObjectMovementTest : SceneObjectTest
 {
-	/// <summary>Puts the object under Root, where game messages reach it.</summary>
-	protected static void Listen (Component c) => c.transform.SetParent (ObjBase.Root.transform);
-
 	protected static void Tappable (Component c) => c.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 100;
 }
 
@@ -20,7 +17,7 @@ public class SceneObjectMovementPathTests : SceneObjectMovementTest
 	public void MoveRunsTheScaledPathOnceFromItsMessageAndReportsTheEnd ()
 	{
 		ObjectMove move = Make<ObjectMove> ("move", m => {
-			Listen (m);
+			UnderRoot (m);
 			m.moveFrom = new Vector2 (-100, 0);
 			m.moveTo = new Vector2 (100, 0);
 			m.scaleTo = 2;
@@ -74,7 +71,7 @@ public class SceneObjectMovementPathTests : SceneObjectMovementTest
 	public void MoveToTweensOnItsMessagePausesAndSnapsBackWhenDone ()
 	{
 		ObjectMoveTo move = Make<ObjectMoveTo> ("move", m => {
-			Listen (m);
+			UnderRoot (m);
 			Tappable (m);
 			m.moveVector = new Vector3 (100, 0, 0);
 			m.scaleTo = new Vector3 (2, 2, 1);
@@ -105,7 +102,7 @@ public class SceneObjectMovementPathTests : SceneObjectMovementTest
 	public void MoveToGeneratorClonesChildrenIntoMoversOnceOnly ()
 	{
 		ObjectMoveToGenerator gen = Make<ObjectMoveToGenerator> ("leaves", g => {
-			Listen (g);
+			UnderRoot (g);
 			Child (g, "leaf");
 			g.number = 3;
 			g.range = new Vector2 (100, 50);
@@ -278,7 +275,7 @@ public class SceneObjectMovementShakeTests : SceneObjectMovementTest
 	public void Jump2DHopsAlongItsVectorGrowingAndComesBack ()
 	{
 		ObjectJump2D hop = Make<ObjectJump2D> ("hop", j => {
-			Listen (j);
+			UnderRoot (j);
 			j.transform.localPosition = new Vector3 (10, 20, 0);
 			j.jumpVector = new Vector3 (100, 50, 0);
 			j.scaleTo = 1.5f;

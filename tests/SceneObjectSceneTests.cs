@@ -20,8 +20,6 @@ public class SceneObjectSceneMenuTests : SceneObjectTest
 
 	static string Shown (Component c) => string.Join (",", c.transform.Cast<Transform> ().Select (t => t.name));
 
-	static void UnderRoot (Component c) => c.transform.SetParent (ObjBase.Root.transform);
-
 	[Fact]
 	public void MenuSlidesFrontOnTapAndBackOnItsMessage ()
 	{
@@ -134,7 +132,7 @@ public class SceneObjectSceneEffectTests : SceneObjectTest
 	public void SmokeEmitsPuffsAtItsPlaceUntilDurationAndAStartMessageWhileRunningKeepsTheTimer ()
 	{
 		Make<ObjectSmoke> ("chimney", s => {
-			s.transform.SetParent (ObjBase.Root.transform);
+			UnderRoot (s);
 			s.transform.position = new Vector3 (100, 0, 0);
 			s.sample = Puff ();
 			s.generateTime = 0.28f;

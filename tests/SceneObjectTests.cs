@@ -52,6 +52,9 @@ public abstract class SceneObjectTest : EngineTest
 		Host.Run (0.3f);
 	}
 
+	/// <summary>Game messages reach only the objects under Root, as in a scene.</summary>
+	protected static void UnderRoot (Component c) => c.transform.SetParent (ObjBase.Root.transform);
+
 	protected static Vector2 Screen (float x, float y) => new Vector2 (512 + x, 384 + y);
 
 	/// <summary>The values a frame-by-frame reading takes over the seconds, repeats merged.</summary>
