@@ -47,26 +47,6 @@ public class SceneObjectDisplayAnimationTests : SceneObjectDisplayTest
 		Assert.Single (Host.Sounds);
 	}
 
-	[Fact]
-	public void AnimatorStartedByMessageStopsOnlyAtTheClipEndWhenNotLooping ()
-	{
-		ObjectAnimator anim = Make<ObjectAnimator> ("animator", a => {
-			UnderRoot (a);
-			a.gameObject.AddComponent<Animation> ().clip = Clip ("wave");
-			a.messageToStart = "wave";
-			a.messageToStop = "halt";
-			a.onFinishMessage = "waved";
-		});
-		Host.Step ();
-		log.SendMessage ("wave");
-		Host.Run (0.3f);
-		log.SendMessage ("halt");
-		Host.Run (0.5f);
-		Assert.True (anim.GetAnimation ().isPlaying);
-		Host.Run (0.3f);
-		Assert.False (anim.GetAnimation ().isPlaying);
-		Assert.Equal (new[] { "wave", "halt", "waved" }, log.got);
-	}
 
 	[Fact]
 	public void AnimatorClassMessageToStartActsAsATapButAnUnsetOneMatchesNothing ()
@@ -210,15 +190,6 @@ public class SceneObjectDisplayVisibilityTests : SceneObjectDisplayTest
 
 public class SceneObjectDisplayTouchTests : SceneObjectDisplayTest
 {
-	[Fact]
-	public void HeldTargetEnlargesOnlyOnce ()
-	{
-		ObjectTarget target = Make<ObjectTarget> ("target", t => t.gameObject.AddComponent<BoxCollider> ());
-		Host.Step ();
-		Host.Touch (Screen (0, 0));
-		Assert.Equal (new object[] { true, false }, Runs (() => target.transform.localScale.x > 1, 1.5f));
-	}
-
 	[Fact]
 	public void BlockerTurnsOffItsOwnAndChildrenCollidersAndAnEmptyMessageDoesNotUnblock ()
 	{

@@ -1,4 +1,4 @@
-// Area F: the message behaviours (collect, generate, send, on position, on time, on collide or slide), the zone reaction
+// Area F: the message behaviours (collect, generate, send, on position, on time), the zone reaction
 // and the data helpers (the sliding-tile grid, the tap id list, the shuffle bag), each through the game's own classes
 // on the stand-in engine. Receivers of game messages sit under Root, as in a scene.
 using System;
@@ -153,34 +153,6 @@ public class SceneObjectMessageTests : SceneObjectTest
 		target.transform.position = new Vector3 (60, 0, 0);
 		Host.Step ();
 		Assert.False (shown.activeSelf);
-	}
-}
-
-public class SceneObjectMessageMendTests : SceneObjectTest
-{
-	[Fact]
-	public void IgnoredNameOffDirectionAndOffAxisDragsSendNothing ()
-	{
-		Make<ObjectOnCollideMessage> ("basket", c => {
-			c.gameObject.AddComponent<BoxCollider> ().size = new Vector3 (100, 10, 10);
-			c.onCollisionMessage = "caught";
-			c.ignoredNames = new[] { "stone" };
-		});
-		Make<Rigidbody> ("stone", b => { b.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 10; b.transform.position = new Vector3 (0, 5, 0); });
-		Make<ObjectOnSlideMessage> ("slide", s => s.onSlideMessage = "right");
-		bool acted = false;
-		ObjectOnSlideAction swipe = Make<ObjectOnSlideAction> ("swipe", s => { s.onSlideAction = () => acted = true; s.onSlideDestroy = true; });
-		// Upward: off the slide's direction and off the action's only axis (slideSize 100,0).
-		foreach (float y in new[] { 0f, 150 }) {
-			Host.Touch (Screen (0, y));
-			Host.Step ();
-		}
-		Assert.Empty (log.got);
-		Assert.False (acted);
-		Host.Touch (Screen (150, 0));
-		Host.Run (0.1f);
-		Assert.Equal (new[] { "right" }, log.got);
-		Assert.True (acted && swipe == null);
 	}
 }
 

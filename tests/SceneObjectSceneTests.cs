@@ -82,20 +82,6 @@ public class SceneObjectSceneMenuTests : SceneObjectTest
 		Assert.Equal (new object[] { "page1(Clone)", "page2(Clone)", "", "page2(Clone)", "page1(Clone)" }, Runs (() => Shown (slider), 4));
 	}
 
-	[Fact]
-	public void SliderSpriteTapWhilePlayingDoesNotRestart ()
-	{
-		ObjectSliderSprite slider = Make<ObjectSliderSprite> ("slider", s => {
-			s.gameObject.AddComponent<BoxCollider> ();
-			s.slideName = "frame";
-			s.slideCount = 3;
-			ResourceManager.createSprite ("interface", "title.png", "preview").transform.SetParent (s.transform, false);
-		});
-		Tap (slider);
-		Host.Run (0.3f);
-		Tap (slider);
-		Assert.Equal ("frame3.png", slider.GetComponentInChildren<SpriteTextureMap2D> ().getPictureName ());
-	}
 
 	[Fact]
 	public void StateShowsForItsDurationThenTheBaseReturnsEvenWhenItsPrefabIsMissing ()
@@ -221,19 +207,5 @@ public class SceneObjectSceneEffectTests : SceneObjectTest
 		ObjectScale scale = Make<ObjectScale> ("scale", s => { s.scaleTo = 2; s.startOnAwake = true; });
 		Host.Step ();
 		Assert.Equal (Vector3.one * 2, scale.transform.localScale);
-	}
-
-	[Fact]
-	public void SnowTapWithinGenerationDelayMakesNoMoreFlakes ()
-	{
-		ObjectSnowFallGenerator snow = Make<ObjectSnowFallGenerator> ("snow", s => {
-			s.gameObject.AddComponent<BoxCollider> ();
-			s.itemsNumber = 2;
-			s.moveTimeMin = s.moveTimeMax = 2;
-			Child (s, "flake");
-		});
-		Tap (snow);
-		Tap (snow);
-		Assert.Equal (3, snow.transform.childCount);
 	}
 }

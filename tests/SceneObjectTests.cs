@@ -170,19 +170,43 @@ public class SceneObjectAnimatorTests : SceneObjectTest
 		anim.setPhase (0.25f);
 		Assert.Equal (0.25f, anim.GetAnimation () ["wave"].time);
 	}
+
+	[Fact]
+	public void StartedByMessageItStopsOnlyAtTheClipEndWhenNotLooping ()
+	{
+		ObjectAnimator anim = Animator (a => {
+			UnderRoot (a);
+			a.playOnAwake = false;
+			a.messageToStart = "wave";
+			a.messageToStop = "halt";
+			a.onFinishMessage = "waved";
+		});
+		Host.Step ();
+		log.SendMessage ("wave");
+		Host.Run (0.3f);
+		log.SendMessage ("halt");
+		Host.Run (0.5f);
+		Assert.True (anim.GetAnimation ().isPlaying);
+		Host.Run (0.3f);
+		Assert.False (anim.GetAnimation ().isPlaying);
+		Assert.Equal (new[] { "wave", "halt", "waved" }, log.got);
+	}
 }
 
 public class SceneObjectSliderSpriteTests : SceneObjectTest
 {
+	/// <summary>Three frames, shown on its atlas sprite child "preview".</summary>
+	static ObjectSliderSprite Slider () => Make<ObjectSliderSprite> ("slider", s => {
+		s.gameObject.AddComponent<BoxCollider> ();
+		s.slideName = "frame";
+		s.slideCount = 3;
+		ResourceManager.createSprite ("interface", "title.png", "preview").transform.SetParent (s.transform, false);
+	});
+
 	[Fact]
 	public void TapFlipsAtlasFramesOnThePreviewMaterialLeavingNoTemplates ()
 	{
-		ObjectSliderSprite slider = Make<ObjectSliderSprite> ("slider", s => {
-			s.gameObject.AddComponent<BoxCollider> ();
-			s.slideName = "frame";
-			s.slideCount = 3;
-		});
-		ResourceManager.createSprite ("interface", "title.png", "preview").transform.SetParent (slider.transform, false);
+		ObjectSliderSprite slider = Slider ();
 		Host.Step ();
 		Func<string[]> shown = () => UnityEngine.Object.FindObjectsOfType<SpriteTextureMap2D> ().Select (s => s.getPictureName ()).ToArray ();
 		Assert.Equal (new[] { "frame1.png" }, shown ());
@@ -191,22 +215,45 @@ public class SceneObjectSliderSpriteTests : SceneObjectTest
 			Runs (() => string.Join (",", shown ()), 4));
 		Assert.Same (slider.transform, UnityEngine.Object.FindObjectsOfType<SpriteTextureMap2D> () [0].transform.parent);
 	}
+
+	[Fact]
+	public void TapWhilePlayingDoesNotRestart ()
+	{
+		ObjectSliderSprite slider = Slider ();
+		Tap (slider);
+		Host.Run (0.3f);
+		Tap (slider);
+		Assert.Equal ("frame3.png", slider.GetComponentInChildren<SpriteTextureMap2D> ().getPictureName ());
+	}
 }
 
 public class SceneObjectCollideTests : SceneObjectTest
 {
+	/// <summary>A body of that name lands on a basket that ignores the names.</summary>
+	static void Drop (string body, string[] ignoredNames)
+	{
+		Make<ObjectOnCollideMessage> ("basket", c => {
+			c.gameObject.AddComponent<BoxCollider> ().size = new Vector3 (100, 10, 10);
+			c.onCollisionMessage = "caught";
+			c.ignoredNames = ignoredNames;
+		});
+		Make<Rigidbody> (body, b => { b.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 10; b.transform.position = new Vector3 (0, 5, 0); });
+		Host.Run (0.1f);
+	}
+
 	[Fact]
 	public void HitWithNoIgnoredNamesSendsTheMessage ()
 	{
 		// A scene saves an unset array as an empty one.
-		Make<ObjectOnCollideMessage> ("basket", c => {
-			c.gameObject.AddComponent<BoxCollider> ().size = new Vector3 (100, 10, 10);
-			c.onCollisionMessage = "caught";
-			c.ignoredNames = new string[0];
-		});
-		Make<Rigidbody> ("ball", b => { b.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 10; b.transform.position = new Vector3 (0, 5, 0); });
-		Host.Run (0.1f);
+		Drop ("ball", new string[0]);
 		Assert.Equal (new[] { "caught" }, log.got);
+	}
+
+	[Fact]
+	public void HitByAnIgnoredNameSendsNothing ()
+	{
+		Drop ("stone", new[] { "stone" });
+		Assert.Empty (log.got);
 	}
 }
 
@@ -230,6 +277,9 @@ public class SceneObjectSnowFallTests : SceneObjectTest
 			Assert.Equal (200, f.position.x, 3);
 			Assert.InRange (f.position.y, 10, 90);
 		});
+		// A second tap within generationDelay (1 s) makes no more flakes.
+		Tap (snow);
+		Assert.Equal (3, snow.transform.childCount);
 		Host.Run (0.8f);
 		Assert.Equal (1, snow.transform.childCount);
 	}
@@ -276,6 +326,22 @@ public class SceneObjectSlideTests : SceneObjectTest
 		Host.Run (0.5f);
 		Assert.Equal (new[] { "swiped" }, log.got);
 	}
+
+	[Fact]
+	public void OffDirectionAndOffAxisDragsSendNothing ()
+	{
+		Make<ObjectOnSlideMessage> ("slide", s => s.onSlideMessage = "right");
+		bool acted = false;
+		ObjectOnSlideAction swipe = Make<ObjectOnSlideAction> ("swipe", s => { s.onSlideAction = () => acted = true; s.onSlideDestroy = true; });
+		// Upward: off the slide's direction and off the action's only axis (slideSize 100,0).
+		Drag (0, 0, 0, 150);
+		Assert.Empty (log.got);
+		Assert.False (acted);
+		Drag (150, 0);
+		Host.Run (0.1f);
+		Assert.Equal (new[] { "right" }, log.got);
+		Assert.True (acted && swipe == null);
+	}
 }
 
 public class SceneObjectTargetTests : SceneObjectTest
@@ -293,5 +359,8 @@ public class SceneObjectTargetTests : SceneObjectTest
 			Host.Run (1);
 			Assert.Equal (1, target.transform.localScale.x);
 		}
+		// A held touch enlarges it only once.
+		Host.Touch (Screen (0, 0));
+		Assert.Equal (new object[] { true, false }, Runs (() => target.transform.localScale.x > 1, 1.5f));
 	}
 }
