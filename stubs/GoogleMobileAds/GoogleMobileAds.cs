@@ -1,10 +1,9 @@
 // Stand-in for the Google Mobile Ads (AdMob) plug-in, the part of GoogleMobileAds.Api that src lacks.
-// LoadAd answers after MobileAds.LoadSeconds of engine time (the next frame by default) with OnAdLoaded, or with
-// OnAdFailedToLoad while a test has set MobileAds.LoadsFail. An interstitial shows as a blank ad that closes after AdSeconds.
+// LoadAd answers through Host.After, MobileAds.LoadSeconds of engine time on (0: after the Updates of the same frame),
+// with OnAdLoaded, or with OnAdFailedToLoad while a test has set MobileAds.LoadsFail. An interstitial shows as a blank ad that closes after AdSeconds.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace GoogleMobileAds.Api
 {
@@ -53,7 +52,7 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request) {
 			Debug.Log(GetType().Name + ".LoadAd " + AdUnitId);
-			AdsRunner.After(MobileAds.LoadSeconds, () => {
+			Host.After(MobileAds.LoadSeconds, () => {
 				if (destroyed) return;
 				loaded = !MobileAds.LoadsFail;
 				if (loaded) { if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty); }
@@ -86,28 +85,7 @@ namespace GoogleMobileAds.Api
 			loaded = false; // each ad shows once
 			MobileAds.Shown.Add(AdUnitId);
 			Opening();
-			AdsRunner.After(MobileAds.AdSeconds, () => { if (!destroyed) Closed(); });
-		}
-	}
-
-	// Runs the delayed answers on the engine's frame loop.
-	class AdsRunner : MonoBehaviour
-	{
-		static AdsRunner runner;
-		readonly List<float> left = new List<float>();
-		readonly List<Action> actions = new List<Action>();
-		public static void After(float seconds, Action a) {
-			if (runner == null) { GameObject go = new GameObject("GoogleMobileAds"); Object.DontDestroyOnLoad(go); runner = go.AddComponent<AdsRunner>(); }
-			runner.left.Add(seconds);
-			runner.actions.Add(a);
-		}
-		void Update() {
-			List<Action> due = new List<Action>();
-			for (int i = 0; i < left.Count; i++) {
-				if ((left[i] -= Time.deltaTime) > 0) continue;
-				due.Add(actions[i]); left.RemoveAt(i); actions.RemoveAt(i); i--;
-			}
-			foreach (Action a in due) a();
+			Host.After(MobileAds.AdSeconds, () => { if (!destroyed) Closed(); });
 		}
 	}
 }

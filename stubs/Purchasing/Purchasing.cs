@@ -1,4 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a store with no real billing. Answers come a frame later, as from a store.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store with no real billing. Answers come through
+// Host.After, after the Updates of the frame, as from a store.
 // A purchase fails (PurchasingUnavailable) unless a test sets StandardPurchasingModule.TestPays = true; then it succeeds
 // with an unsigned test receipt. Restore answers true with no purchases.
 using System;
@@ -86,7 +87,7 @@ namespace UnityEngine.Purchasing
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) {
 			Debug.Log("UnityPurchasing.Initialize: " + builder.products.Count + " products");
 			Store store = new Store(listener, builder.products.ConvertAll(d => new Product(d)).ToArray());
-			StoreRunner.Later(() => {
+			Host.After(0, () => {
 				if (store.products.all.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
 				else listener.OnInitialized(store, store);
 			});
@@ -103,30 +104,19 @@ namespace UnityEngine.Purchasing
 		public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
 		public void InitiatePurchase(Product p) {
 			Debug.Log("UnityPurchasing.InitiatePurchase " + p + " pays=" + StandardPurchasingModule.TestPays);
-			if (p == null || !p.availableToPurchase) { StoreRunner.Later(() => listener.OnPurchaseFailed(p, PurchaseFailureReason.ProductUnavailable)); return; }
-			if (!StandardPurchasingModule.TestPays) { StoreRunner.Later(() => listener.OnPurchaseFailed(p, PurchaseFailureReason.PurchasingUnavailable)); return; }
+			if (p == null || !p.availableToPurchase) { Host.After(0, () => listener.OnPurchaseFailed(p, PurchaseFailureReason.ProductUnavailable)); return; }
+			if (!StandardPurchasingModule.TestPays) { Host.After(0, () => listener.OnPurchaseFailed(p, PurchaseFailureReason.PurchasingUnavailable)); return; }
 			p.transactionID = "GPA.TEST-" + (++transactions);
 			string json = "{\"orderId\":" + Q(p.transactionID) + ",\"productId\":" + Q(p.definition.storeSpecificId) + ",\"purchaseTime\":"
 				+ (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds + ",\"purchaseState\":0,\"purchaseToken\":" + Q(Guid.NewGuid().ToString("N")) + "}";
 			string payload = "{\"json\":" + Q(json) + ",\"signature\":\"\"}"; // a test purchase carries no signature
 			p.receipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":" + Q(p.transactionID) + ",\"Payload\":" + Q(payload) + "}";
-			StoreRunner.Later(() => listener.ProcessPurchase(new PurchaseEventArgs(p)));
+			Host.After(0, () => listener.ProcessPurchase(new PurchaseEventArgs(p)));
 		}
 
 		static string Q(string s) { return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\""; }
 
 		public T GetExtension<T>() where T : IStoreExtension { return this is T ? (T)(object)this : default(T); }
-		public void RestoreTransactions(Action<bool> callback) { Debug.Log("UnityPurchasing.RestoreTransactions"); StoreRunner.Later(() => callback(true)); }
-	}
-
-	class StoreRunner : MonoBehaviour
-	{
-		static StoreRunner runner;
-		readonly List<Action> queue = new List<Action>();
-		public static void Later(Action a) {
-			if (runner == null) { GameObject go = new GameObject("UnityPurchasing"); Object.DontDestroyOnLoad(go); runner = go.AddComponent<StoreRunner>(); }
-			runner.queue.Add(a);
-		}
-		void Update() { Action[] now = queue.ToArray(); queue.Clear(); foreach (Action a in now) a(); }
+		public void RestoreTransactions(Action<bool> callback) { Debug.Log("UnityPurchasing.RestoreTransactions"); Host.After(0, () => callback(true)); }
 	}
 }

@@ -30,6 +30,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly List<KeyValuePair<string, bool>> loadQueue = new List<KeyValuePair<string, bool>>();
 		static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
+		static readonly List<KeyValuePair<double, Action>> timers = new List<KeyValuePair<double, Action>>();
 		static bool inStep;
 		static double clock;
 
@@ -45,7 +46,7 @@ namespace UnityEngine
 				go.destroyed = true;
 				foreach (Component c in go.components) c.destroyed = true;
 			}
-			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); loadQueue.Clear(); asyncLoads.Clear();
+			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); loadQueue.Clear(); asyncLoads.Clear(); timers.Clear();
 			defer = 0; inStep = false;
 			clock = Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0;
 			Application.loadedLevelName = "";
@@ -65,7 +66,14 @@ namespace UnityEngine
 			SyncAll();
 		}
 
-		/// <summary>One frame: time, input (MEDIA), engine components, Start, Update, coroutines, LateUpdate,
+		/// <summary>Runs the action after the Updates of the first frame at least seconds on (0: this frame's, when called
+		/// before they end). The stand-in services answer through it, as the real ones answer from the platform.</summary>
+		public static void After(float seconds, Action action)
+		{
+			timers.Add(new KeyValuePair<double, Action>(clock + seconds, action));
+		}
+
+		/// <summary>One frame: time, input (MEDIA), engine components, Start, Update, timers (After), coroutines, LateUpdate,
 		/// end-of-frame coroutines, then pending Destroy()s and level loads.</summary>
 		public static void Step(float seconds = 1f / 30f)
 		{
@@ -84,6 +92,11 @@ namespace UnityEngine
 				foreach (Component c in comps)
 					if (c.live && !c.started && !c.destroyed) { c.started = true; Call(c, "Start"); }
 				foreach (Component c in comps) if (c.live && c.started) Call(c, "Update");
+				foreach (var t in timers.Where(t => t.Key <= clock).ToArray())
+				{
+					timers.Remove(t);
+					try { t.Value(); } catch (Exception e) { LogException(e); }
+				}
 				Resume(false);
 				foreach (Component c in comps) if (c.live && c.started) Call(c, "LateUpdate");
 				OnFrameEnd();
