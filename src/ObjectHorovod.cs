@@ -72,9 +72,9 @@ public class ObjectHorovod : TouchObject {
 			float len = Mathf.Sqrt (Mathf.Pow (this.a*Mathf.Cos (angle[i]),2.0f) + Mathf.Pow(this.b*Mathf.Sin (angle[i]),2.0f));
 			float len2 = Mathf.Sqrt (Mathf.Pow ((pos.x-this.x0),2.0f) + Mathf.Pow ((pos.y-this.y0),2.0f));
 			
-			// This is the square root of the child's real distance over the ellipse radius at its
-			// angle, so a child lying on the ellipse gets rate 1.
-			this.rate[i] = Mathf.Sqrt (len2/len);
+			// This is the child's real distance over the ellipse radius at its angle, so a child
+			// lying on the ellipse gets rate 1.
+			this.rate[i] = len2/len;
 		}
 	}
 

@@ -27,6 +27,8 @@ public class ObjectSnowFallGenerator : TouchObject {
 			protos [i] = transform.GetChild (i).gameObject;
 			protos [i].SetActive (false);
 		}
+		if (startOnAwake)
+			onTapAction ();
 	}
 
 	void generate(int count){

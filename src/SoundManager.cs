@@ -206,7 +206,7 @@ public class SoundManager : ObjBase {
 				randomClips.RemoveAt(0);
 				randomClips.Add(clip);
 				StartSoundNow(clip);
-			} else if (audioSource.clip != null) {		
+			} else if (audioSource.clip != null && muteManager == false) {		
 				audioSource.Play ();
 			}
 		}

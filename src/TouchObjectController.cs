@@ -32,6 +32,10 @@ public class TouchObjectController : MonoBehaviour {
 
 	private UnityEvent onTapEvent;
 
+	void Awake () {
+		clearLastTouchPos ();
+	}
+
 	public static GameObject hitObject(Vector2 pointScreen){
 		GameObject obj = null;
 		if (Camera.main!=null){
@@ -76,9 +80,14 @@ public class TouchObjectController : MonoBehaviour {
 			
 			touchedPosList = new Vector2[Input.touchCount];
 			
-			// Loops over the larger of the ten stored slots and the live touches, so slots past
-			// the current touch count are reset and a later touch never measures its slide from a
-			// stale position.
+			// The taps still pending from earlier frames are carried into this frame's
+			// fresh list before this frame's began and ended phases are applied.
+			if (lastTapIDs != null) {
+				tapIDs.Add (lastTapIDs.GetList ());
+			}
+
+			// Positions are kept by finger, and a finger's slot is reset when it lifts, so a later
+			// touch never measures its slide from a stale position.
 			for (int i=0; i<Mathf.Max(lastTouchPos.Length, Input.touchCount); i++) {
 				if (i < Input.touchCount) {
 					Touch touch = Input.touches [i];
@@ -92,12 +101,6 @@ public class TouchObjectController : MonoBehaviour {
 					}
 			
 					touchedPosList [i] = Camera.main.ScreenToWorldPoint (touch.position);
-
-					// The taps still pending from earlier frames are carried into this frame's
-					// fresh list before this frame's began and ended phases are applied.
-					if (lastTapIDs != null) {
-						tapIDs.Add (lastTapIDs.GetList ());
-					}
 
 					switch (touch.phase) {
 					case TouchPhase.Began:
@@ -117,17 +120,15 @@ public class TouchObjectController : MonoBehaviour {
 					Vector2 d = Vector2.zero;
 					// A slot still holding NULL_VECTOR2 has no previous position yet, so the first
 					// frame of a touch adds no slide.
-					if (lastTouchPos [i] != TouchObject.NULL_VECTOR2) {
-						d = touch.position - lastTouchPos [i];
+					if (lastTouchPos [touch.fingerId] != TouchObject.NULL_VECTOR2) {
+						d = touch.position - lastTouchPos [touch.fingerId];
 					} 
-					lastTouchPos [i] = touch.position;
+					lastTouchPos [touch.fingerId] = (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) ? TouchObject.NULL_VECTOR2 : touch.position;
 					// Only the largest single-finger delta counts as this frame's slide; with
 					// several fingers the deltas are not summed.
 					if (d.magnitude > slide.magnitude) {
 						slide = d;
 					}
-				} else if (i < lastTouchPos.Length) {
-					lastTouchPos [i] = TouchObject.NULL_VECTOR2;
 				}
 			}	
 		} else {

@@ -41,7 +41,7 @@ public abstract class PresentationTest : EngineTest
 		return Make<T> (typeof (T).Name, c => { c.gameObject.AddComponent<BoxCollider> (); set?.Invoke (c); }, go);
 	}
 
-	/// <summary>An idle frame first (the touch controller takes a touch on its first frame for a slide), then press and release.</summary>
+	/// <summary>An idle frame first, then press and release.</summary>
 	protected static void Tap (Component obj)
 	{
 		Host.Run (0.1f);
@@ -530,6 +530,23 @@ public class PresentationSoundTests : PresentationTest
 		Assert.Equal (4, Host.Sounds.Count);
 		music.Unmute ();
 		Assert.Equal ("music-c", Host.Sounds.Last ());
+	}
+
+	[Fact]
+	public void TheMusicButtonSilencesATuneWithNoRotation ()
+	{
+		SoundManager.init ();
+		ControlMusic button = Tappable<ControlMusic> ();
+		SoundManager.MANAGER.StartSound (Clip ("music-a"));
+		// Unmuted, the tune replays when it ends.
+		Host.Run (1.5f);
+		Assert.Equal (new[] { "music-a", "music-a" }, Host.Sounds);
+		Tap (button);
+		Host.Run (3);
+		Assert.False (SoundManager.MANAGER.GetAudioSource ().isPlaying);
+		Assert.Equal (2, Host.Sounds.Count);
+		Tap (button);
+		Assert.Equal (new[] { "music-a", "music-a", "music-a" }, Host.Sounds);
 	}
 
 	[Fact]

@@ -180,23 +180,35 @@ public class SceneObjectMessageDataTests : SceneObjectTest
 	}
 
 	[Fact]
-	public void TwoFingersTapTwoObjectsWhileALongPressIsNoTap ()
+	public void TapsCountFromTheFirstFrameAndPerFinger ()
 	{
-		TouchObject a = Make<TouchObject> ("a", t => { t.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 50; t.onTapMessage = "a"; });
-		TouchObject b = Make<TouchObject> ("b", t => { t.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 50; t.onTapMessage = "b"; });
-		b.transform.position = new Vector3 (200, 0, 0);
+		foreach (var name in new[] { "a", "b" }) {
+			Make<TouchObject> (name, t => { t.gameObject.AddComponent<BoxCollider> ().size = Vector3.one * 50; t.onTapMessage = name; })
+				.transform.position = new Vector3 (name == "a" ? 0 : 200, 0, 0);
+		}
+		// The first frame makes the touch controller; its own first frame takes a tap.
+		Host.Step ();
+		Host.Touch (0, Screen (0, 0));
+		Host.Release (0);
 		Host.Run (0.3f);
+		Assert.Equal (new[] { "a" }, log.got);
+		// Two fingers, the first lifted first: both tap.
+		Host.Touch (0, Screen (0, 0));
+		Host.Touch (1, Screen (200, 0));
+		Host.Step ();
+		Host.Release (0);
+		Host.Step ();
+		Host.Release (1);
+		Host.Run (0.3f);
+		Assert.Equal (new[] { "a", "a", "b" }, log.got.OrderBy (m => m));
+		// Two fingers, the one on b held past the tap time: only a taps.
 		Host.Touch (0, Screen (0, 0));
 		Host.Touch (1, Screen (200, 0));
 		Host.Release (0);
+		Host.Run (0.6f);
 		Host.Release (1);
 		Host.Run (0.3f);
-		Assert.Equal (new[] { "a", "b" }, log.got.OrderBy (m => m));
-		Host.Touch (Screen (0, 0));
-		Host.Run (0.6f);
-		Host.Release ();
-		Host.Run (0.3f);
-		Assert.Equal (2, log.got.Count);
+		Assert.Equal (new[] { "a", "a", "a", "b" }, log.got.OrderBy (m => m));
 	}
 
 	[Fact]

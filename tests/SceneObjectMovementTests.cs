@@ -203,20 +203,22 @@ public class SceneObjectMovementWanderTests : SceneObjectMovementTest
 	}
 
 	[Fact]
-	public void HorovodCirclesTheChildrenOnTheirEllipse ()
+	public void HorovodTurnsEachChildOnTheOrbitItWasPlacedOn ()
 	{
 		ObjectHorovod ring = Make<ObjectHorovod> ("ring", h => {
 			h.rotationTime = 2;
 			// A dir of 0 turns left, as any non-positive one.
 			h.dir = 0;
-			foreach (var p in new[] { new Vector3 (100, 0, 3), new Vector3 (-100, 0, 0), new Vector3 (0, 50, 0), new Vector3 (0, -50, 0) }) {
+			foreach (var p in new[] { new Vector3 (100, 0, 3), new Vector3 (-100, 0, 0), new Vector3 (0, 50, 0), new Vector3 (0, -50, 0), new Vector3 (50, 0, 0) }) {
 				Child (h, "dancer").transform.localPosition = p;
 			}
 		});
 		Host.Step ();
+		// The child inside the ellipse stays on its own, smaller orbit.
+		Assert.Equal (50, ring.transform.GetChild (4).localPosition.x, 2);
 		Host.Run (0.5f);
-		Vector3[] quarter = { new Vector3 (0, -50, 3), new Vector3 (0, 50, 0), new Vector3 (100, 0, 0), new Vector3 (-100, 0, 0) };
-		for (int i = 0; i < 4; i++) {
+		Vector3[] quarter = { new Vector3 (0, -50, 3), new Vector3 (0, 50, 0), new Vector3 (100, 0, 0), new Vector3 (-100, 0, 0), new Vector3 (0, -25, 0) };
+		for (int i = 0; i < 5; i++) {
 			Vector3 p = ring.transform.GetChild (i).localPosition;
 			Assert.Equal (quarter [i].x, p.x, 2);
 			Assert.Equal (quarter [i].y, p.y, 2);

@@ -283,6 +283,19 @@ public class SceneObjectSnowFallTests : SceneObjectTest
 		Host.Run (0.8f);
 		Assert.Equal (1, snow.transform.childCount);
 	}
+
+	[Fact]
+	public void StartOnAwakeFallsWithoutATap ()
+	{
+		ObjectSnowFallGenerator[] snow = new[] { true, false }.Select (start => Make<ObjectSnowFallGenerator> ("snow", s => {
+			s.startOnAwake = start;
+			s.itemsNumber = 3;
+			Child (s, "flake");
+		})).ToArray ();
+		Host.Step ();
+		// The generator left to its taps makes nothing.
+		Assert.Equal (new[] { 4, 1 }, snow.Select (s => s.transform.childCount));
+	}
 }
 
 public class SceneObjectSlideTests : SceneObjectTest
