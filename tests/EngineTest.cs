@@ -65,6 +65,17 @@ public abstract class EngineTest : IDisposable
 		throw new MissingFieldException (obj.GetType ().Name, field);
 	}
 
+	/// <summary>Taps the object (or screen point) through the main camera, then runs the seconds. An idle frame comes first:
+	/// the first touch object to update makes the touch controller, which takes input from the next frame.</summary>
+	protected static void TapAndWait (GameObject obj, float seconds) => TapAndWait (Camera.main.WorldToScreenPoint (obj.transform.position), seconds);
+
+	protected static void TapAndWait (Vector2 screenPoint, float seconds)
+	{
+		Host.Step ();
+		Host.Tap (screenPoint);
+		Host.Run (seconds);
+	}
+
 	/// <summary>Steps frames (with a short real pause, for WWW's threads) until the condition holds; false when it never did within the seconds.</summary>
 	protected static bool RunUntil (Func<bool> condition, float seconds = 30)
 	{

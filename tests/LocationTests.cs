@@ -123,15 +123,6 @@ public class LocationTests : EngineTest
 		return go;
 	}
 
-	/// <summary>Taps the object (or screen point) and lets the active person walk there and act.</summary>
-	static void TapAndWait (GameObject obj, float seconds) => TapAndWait (Camera.main.WorldToScreenPoint (obj.transform.position), seconds);
-
-	static void TapAndWait (Vector2 screenPoint, float seconds)
-	{
-		Host.Tap (screenPoint);
-		Host.Run (seconds);
-	}
-
 	// ---- 1. Location scene
 
 	[Fact]

@@ -34,11 +34,17 @@ public abstract class PresentationTest : EngineTest
 	/// <summary>A touch object with its collider, seen by the main camera.</summary>
 	protected static T Tappable<T> (Action<T> set = null, GameObject go = null) where T : Component
 	{
+		MainCamera ();
+		return Make<T> (typeof (T).Name, c => { c.gameObject.AddComponent<BoxCollider> (); set?.Invoke (c); }, go);
+	}
+
+	/// <summary>An orthographic camera that shows world units as pixels, unless there is one.</summary>
+	protected static void MainCamera ()
+	{
 		if (Camera.main == null) {
 			Make<Camera> ("camera", c => { c.orthographic = true; c.orthographicSize = 384; c.gameObject.tag = "MainCamera"; })
 				.transform.position = new Vector3 (0, 0, -100);
 		}
-		return Make<T> (typeof (T).Name, c => { c.gameObject.AddComponent<BoxCollider> (); set?.Invoke (c); }, go);
 	}
 
 	/// <summary>An idle frame first, then press and release.</summary>
@@ -378,6 +384,20 @@ public class PresentationLabelTests : PresentationTest
 public class PresentationButtonTests : PresentationTest
 {
 	static string Looks (Component c) => string.Join (",", c.transform.Cast<Transform> ().Select (t => t.name));
+
+	[Fact]
+	public void AButtonMadeByTheResourceManagerTakesTapsAllOverItsPicture ()
+	{
+		MainCamera ();
+		GameObject button = null;
+		Host.Build (() => button = ResourceManager.createButton ("interface", "title.png", "pressed"));
+		int taps = 0;
+		button.GetComponent<TouchObject> ().onTapActionExtern = () => taps++;
+		// title.png is 128 wide: 60 right of its centre is on it, 70 right is off it.
+		TapAndWait (new Vector2 (512 + 60, 384), 0.2f);
+		TapAndWait (new Vector2 (512 + 70, 384), 0.2f);
+		Assert.Equal (1, taps);
+	}
 
 	[Fact]
 	public void ObjectButtonSwapsItsStatePrefabsOnTaps ()

@@ -750,18 +750,28 @@ public class SceneFlowHudTests : SceneFlowTest
 	}
 
 	[Fact]
-	public void ThePauseMenuOpensOnceAndAgainAfterClosing ()
+	public void ThePauseButtonOpensTheMenuItsButtonsCloseItAndTheMenuButtonLeaves ()
 	{
 		Interface hud = Hud ();
-		hud.onPause ();
-		hud.onPause ();
-		Menu[] open = hud.GetComponentsInChildren<Menu> ();
-		Assert.True (open.Length == 1 && Menu.OpenMenuCount () == 1);
-		open[0].OnCancel ();
-		Host.Step ();
-		Assert.Empty (hud.GetComponentsInChildren<Menu> ());
-		hud.onPause ();
+		GameObject pause = hud.transform.Find ("pause").gameObject, menu = hud.transform.Find ("menu").gameObject;
+		// A tap in the gap between the menu and pause buttons opens nothing.
+		TapAndWait ((Vector2)Camera.main.WorldToScreenPoint (pause.transform.position) + new Vector2 (-50, 0), 0.2f);
+		Assert.Equal (0, Menu.OpenMenuCount ());
+		TapAndWait (pause, 0.2f);
+		TapAndWait (pause, 0.2f);
 		Assert.Single (hud.GetComponentsInChildren<Menu> ());
+		TapAndWait (hud.GetComponentInChildren<Menu> ().transform.Find ("ok").gameObject, 0.2f);
+		Assert.Empty (hud.GetComponentsInChildren<Menu> ());
+		TapAndWait (pause, 0.2f);
+		TapAndWait (hud.GetComponentInChildren<Menu> ().transform.Find ("cancel").gameObject, 0.2f);
+		Assert.Equal (0, Menu.OpenMenuCount ());
+		// The menu button leaves for the main screen, but not while the HUD is locked.
+		Interface.Lock ();
+		TapAndWait (menu, 0.2f);
+		Interface.Unlock ();
+		Assert.Equal ("scene-device", loaded.Last ());
+		TapAndWait (menu, 0.2f);
+		Assert.True (RunUntil (() => loaded.Last () == "main"));
 	}
 
 	[Fact]

@@ -41,12 +41,15 @@ public class ServicesTests : EngineTest
 		MobileAds.LoadsFail = false;
 	}
 
-	/// <summary>The host's part of the boot scene: the main camera and ROOT, whose Awake starts the services (BootScene without
-	/// the loading screen, whose load of "main" would clear the objects a test builds).</summary>
+	/// <summary>The host's part of the boot scene: the main camera, set as Camera2D sets it, and ROOT, whose Awake starts the
+	/// services (BootScene without the loading screen, whose load of "main" would clear the objects a test builds).</summary>
 	static void Boot ()
 	{
 		Host.Build (() => {
-			new GameObject ("Main Camera") { tag = "MainCamera" }.AddComponent<Camera> ();
+			Camera cam = new GameObject ("Main Camera") { tag = "MainCamera" }.AddComponent<Camera> ();
+			cam.transform.position = new Vector3 (0, 0, -10);
+			cam.orthographic = true;
+			cam.orthographicSize = 384;
 			new GameObject ("ROOT").AddComponent<ROOT> ();
 		});
 		Host.Step ();
@@ -303,7 +306,10 @@ public class ServicesTests : EngineTest
 				&& house.banner.gameObject.activeInHierarchy));
 			Assert.Equal (6, house.banner.texture.width);
 			Assert.Equal (new Vector2 (1024, 70), BANNER.providerMyAds.bannerSize ());
-			house.OnTap ();
+			// A tap just above the banner opens nothing; a tap on it opens its link.
+			TapAndWait ((Vector2)Camera.main.WorldToScreenPoint (house.banner.transform.position) + new Vector2 (0, 40), 0.2f);
+			Assert.Empty (Host.OpenedUrls);
+			TapAndWait (house.banner.gameObject, 0.2f);
 			Assert.Equal (new[] { "http://ads.example/go" }, Host.OpenedUrls);
 			bool done = false;
 			BANNER.ShowInterstitial (() => done = true); // nothing loaded: calls back at once
@@ -343,10 +349,13 @@ public class ServicesTests : EngineTest
 			BannerMyShowController show = UnityEngine.Object.FindObjectsOfType<BannerMyShowController> ().Single ();
 			Assert.True (Await (() => show.player.isPlaying));
 			Assert.Contains ("GET http://ads.example/clip.mp4", server.Seen);
+			// The video has no buttons: a tap on the picture's place while it plays does nothing.
+			TapAndWait (show.image.gameObject, 0.2f);
+			Assert.Equal (-2, result);
 			Assert.True (Await (() => show.buttonClose.activeSelf)); // after the video: the picture and its buttons
 			Assert.True (show.image.gameObject.activeSelf);
 			Assert.Equal (8, show.image.texture.width);
-			show.GoTo ();
+			TapAndWait (show.image.gameObject, 0.2f);
 			Assert.Equal (new[] { "http://ads.example/app" }, Host.OpenedUrls);
 			Assert.Equal (1, result);
 			Assert.Equal (unityAds, Advertisement.Shown.Count);
@@ -364,7 +373,9 @@ public class ServicesTests : EngineTest
 			Assert.True (Await (() => BANNER.providerMyAds != null && BANNER.providerMyAds.hasRewardedVideo ()));
 			int result = -2;
 			BANNER.ShowRewardedVideo (r => result = r);
-			UnityEngine.Object.FindObjectsOfType<BannerMyShowController> ().Single ().Close ();
+			BannerMyShowController show = UnityEngine.Object.FindObjectsOfType<BannerMyShowController> ().Single ();
+			Assert.True (Await (() => show.buttonClose.activeSelf));
+			TapAndWait (show.buttonClose, 0.2f);
 			Assert.Equal (0, result);
 			Assert.True (Await (() => GetField (BANNER.providerMyAds, "ieLoadVideo") == null));
 			Assert.Contains ("GET http://ads.example/missing.png", server.Seen);

@@ -73,6 +73,7 @@ namespace UnityEngine
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			Component c = Attach((Component)Activator.CreateInstance(type, true));
+			(c as BoxCollider)?.FitMesh();
 			Host.SyncComp(c);
 			return c;
 		}

@@ -20,6 +20,8 @@
 //   Rect [x, y, width, height]; a [Serializable] class as an object of its fields;
 //   an Object field: "@" (the prefab root), "@path/to/child" (GameObject, Transform or the component of the field's type
 //   on it), "@path:TypeName" (that component), "res:path" (Resources.Load(path, field type)).
+//   a UnityEvent (a button's On Click) as { "persistentCalls": [ { "target": "@path:TypeName", "methodName": "OnOk" } ] }:
+//   Invoke calls that public method, with no arguments, on the target.
 using System;
 using System.Collections;
 using System.Collections.Generic;

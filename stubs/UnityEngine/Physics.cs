@@ -85,6 +85,13 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
+		/// <summary>Added at run time to an object with a mesh, it takes the mesh's bounds, as in Unity.</summary>
+		internal void FitMesh()
+		{
+			Mesh mesh = GetComponent<MeshFilter>()?.sharedMesh;
+			if (mesh != null) { center = mesh.bounds.center; size = mesh.bounds.size; }
+		}
+
 		public override Bounds bounds
 		{
 			get

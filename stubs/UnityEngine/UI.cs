@@ -13,15 +13,30 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 
-	/// <summary>Listeners added at run time; a clone starts with none.</summary>
+	/// <summary>A call set in a prefab (On Click): a public method with no arguments on a target object.</summary>
+	[Serializable]
+	public class PersistentCall
+	{
+		public Object target;
+		public string methodName;
+	}
+
+	/// <summary>The persistent calls, which a clone copies (targets inside the cloned tree point to the clones), then the
+	/// listeners added at run time, which a clone starts without.</summary>
 	[Serializable]
 	public class UnityEvent
 	{
+		public List<PersistentCall> persistentCalls = new List<PersistentCall>();
 		readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
 		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+		public void Invoke()
+		{
+			foreach (PersistentCall p in persistentCalls.ToArray())
+				if (p.target) p.target.GetType().GetMethod(p.methodName, Type.EmptyTypes).Invoke(p.target, null);
+			foreach (UnityAction a in calls.ToArray()) a();
+		}
 	}
 }
 
