@@ -88,7 +88,7 @@ public class TouchObjectController : MonoBehaviour {
 
 			// Positions are kept by finger, and a finger's slot is reset when it lifts, so a later
 			// touch never measures its slide from a stale position.
-			for (int i=0; i<Mathf.Max(lastTouchPos.Length, Input.touchCount); i++) {
+			for (int i=0; i<Input.touchCount; i++) {
 				if (i < Input.touchCount) {
 					Touch touch = Input.touches [i];
 					GameObject obj = hitObject (touch.position);
