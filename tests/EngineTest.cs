@@ -65,6 +65,16 @@ public abstract class EngineTest : IDisposable
 		throw new MissingFieldException (obj.GetType ().Name, field);
 	}
 
+	/// <summary>A scene's camera, set as Camera2D sets it.</summary>
+	protected static void Cam ()
+	{
+		GameObject cam = new GameObject ("Main Camera") { tag = "MainCamera" };
+		cam.transform.position = new Vector3 (0, 0, -10);
+		Camera c = cam.AddComponent<Camera> ();
+		c.orthographic = true;
+		c.orthographicSize = 384;
+	}
+
 	/// <summary>Taps the object (or screen point) through the main camera, then runs the seconds. An idle frame comes first:
 	/// the first touch object to update makes the touch controller, which takes input from the next frame.</summary>
 	protected static void TapAndWait (GameObject obj, float seconds) => TapAndWait (Camera.main.WorldToScreenPoint (obj.transform.position), seconds);

@@ -45,16 +45,6 @@ public abstract class SceneFlowTest : EngineTest
 	/// <summary>The boot scene: the main camera and ROOT.</summary>
 	protected void Boot () => Host.Build (() => { Cam (); new GameObject ("ROOT").AddComponent<ROOT> (); });
 
-	/// <summary>A scene's camera, set as Camera2D sets it.</summary>
-	protected static void Cam ()
-	{
-		GameObject cam = new GameObject ("Main Camera") { tag = "MainCamera" };
-		cam.transform.position = new Vector3 (0, 0, -10);
-		Camera c = cam.AddComponent<Camera> ();
-		c.orthographic = true;
-		c.orthographicSize = 384;
-	}
-
 	protected static GameObject Obj (string name, Component parent = null, bool active = true)
 	{
 		GameObject go = new GameObject (name);

@@ -41,15 +41,12 @@ public class ServicesTests : EngineTest
 		MobileAds.LoadsFail = false;
 	}
 
-	/// <summary>The host's part of the boot scene: the main camera, set as Camera2D sets it, and ROOT, whose Awake starts the
-	/// services (BootScene without the loading screen, whose load of "main" would clear the objects a test builds).</summary>
+	/// <summary>The host's part of the boot scene: the main camera and ROOT, whose Awake starts the services (BootScene without
+	/// the loading screen, whose load of "main" would clear the objects a test builds).</summary>
 	static void Boot ()
 	{
 		Host.Build (() => {
-			Camera cam = new GameObject ("Main Camera") { tag = "MainCamera" }.AddComponent<Camera> ();
-			cam.transform.position = new Vector3 (0, 0, -10);
-			cam.orthographic = true;
-			cam.orthographicSize = 384;
+			Cam ();
 			new GameObject ("ROOT").AddComponent<ROOT> ();
 		});
 		Host.Step ();
