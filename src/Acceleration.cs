@@ -25,9 +25,9 @@ public class Acceleration : MonoBehaviour {
 
     /// <summary>
     /// ForceMode.Acceleration ignores mass, so every body gets the same acceleration. It is applied
-    /// each rendered frame, not each physics step, so the effect depends on frame rate.
+    /// each physics step, so the effect does not depend on frame rate.
     /// </summary>
-    void Update(){
+    void FixedUpdate(){
         rigid.AddForce(acceleration, ForceMode.Acceleration);
     }
 }

@@ -117,6 +117,9 @@ public class SceneObjectFlightTests : SceneObjectTest
 		Host.Run (1);
 		Assert.InRange (a.GetComponent<Rigidbody> ().velocity.x, 95, 101);
 		Assert.InRange (a.transform.position.x, 45, 55);
+		// As much a second later at 120 frames a second: it is applied per physics step, not per frame.
+		Host.Run (1, 1f / 120);
+		Assert.InRange (a.GetComponent<Rigidbody> ().velocity.x, 195, 201);
 	}
 }
 

@@ -32,7 +32,9 @@ namespace UnityEngine
 		static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
 		static readonly List<KeyValuePair<double, Action>> timers = new List<KeyValuePair<double, Action>>();
 		static bool inStep;
-		static double clock;
+		static double clock, fixedClock;
+		/// <summary>The physics step: FixedUpdate and the Rigidbodies run 50 times a game second, whatever the frame rate.</summary>
+		const double FixedStep = 0.02;
 
 		static partial void OnReset();
 		static partial void OnFrameStart();
@@ -48,7 +50,7 @@ namespace UnityEngine
 			}
 			objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); loadQueue.Clear(); asyncLoads.Clear(); timers.Clear();
 			defer = 0; inStep = false;
-			clock = Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0;
+			clock = Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0; fixedClock = 0;
 			Application.loadedLevelName = "";
 			Log.Clear(); OpenedUrls.Clear(); QuitCalled = false;
 			Platform = RuntimePlatform.Android;
@@ -73,8 +75,9 @@ namespace UnityEngine
 			timers.Add(new KeyValuePair<double, Action>(clock + seconds, action));
 		}
 
-		/// <summary>One frame: time, input (MEDIA), engine components, Start, Update, timers (After), coroutines, LateUpdate,
-		/// end-of-frame coroutines, then pending Destroy()s and level loads.</summary>
+		/// <summary>One frame: time, input (MEDIA), engine components, Start, the physics steps due (FixedUpdate, then the
+		/// Rigidbodies move), Update, timers (After), coroutines, LateUpdate, end-of-frame coroutines, then pending Destroy()s
+		/// and level loads.</summary>
 		public static void Step(float seconds = 1f / 30f)
 		{
 			if (inStep) throw new InvalidOperationException("Host.Step called inside a frame");
@@ -91,6 +94,11 @@ namespace UnityEngine
 						try { c.EngineUpdate(); } catch (Exception e) { LogException(e); }
 				foreach (Component c in comps)
 					if (c.live && !c.started && !c.destroyed) { c.started = true; Call(c, "Start"); }
+				for (; fixedClock + FixedStep <= clock + 1e-9; fixedClock += FixedStep)
+				{
+					foreach (Component c in comps) if (c.live && c.started) Call(c, "FixedUpdate");
+					foreach (Component c in comps) if (c is Rigidbody r && !r.destroyed && r.gameObject.activeInHierarchy) r.Move((float)FixedStep);
+				}
 				foreach (Component c in comps) if (c.live && c.started) Call(c, "Update");
 				foreach (var t in timers.Where(t => t.Key <= clock).ToArray())
 				{

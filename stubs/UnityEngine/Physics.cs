@@ -130,7 +130,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Integrates velocity, forces and gravity every frame (Host.Step) unless kinematic or asleep.</summary>
+	/// <summary>Integrates velocity, forces and gravity every physics step (Host.Step) unless kinematic or asleep.</summary>
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
@@ -155,12 +155,11 @@ namespace UnityEngine
 		public void Sleep() { sleeping = true; velocity = Vector3.zero; }
 		public void WakeUp() => sleeping = false;
 
-		internal override void EngineUpdate()
+		internal void Move(float dt)
 		{
 			Vector3 a = acceleration;
 			acceleration = Vector3.zero;
 			if (isKinematic || sleeping) return;
-			float dt = Time.deltaTime;
 			if (useGravity) a += Physics.gravity;
 			Vector3 v = velocity + a * dt;
 			if (drag > 0) v *= 1f / (1f + drag * dt);
