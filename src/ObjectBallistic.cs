@@ -157,13 +157,13 @@ public class ObjectBallistic : ObjBase
 	
 	public void Throw(GameObject target, float dt)
 	{
-		targetName = target.name;
 		// The tag is taken only when one is set, so an untagged target still uses place mode.
 		if(target.tag != "Untagged")
 		{
 			targetTag = target.tag;
 		}
 		Throw(target.transform.position, dt);
+		this.target = target;
 	}
 	
 	/// <summary>

@@ -34,6 +34,14 @@ public class SceneObjectFlightTests : SceneObjectTest
 		Assert.Equal (new[] { "in", "floor" }, log.got);
 		Assert.InRange (ball.transform.position.x, -80, -50);
 		Assert.InRange (ball.transform.position.y, -345, -300);
+
+		// Thrown at the basket itself, then at a place: the second throw flies to the place, not back to the basket.
+		ball.Throw (GameObject.Find ("basket"), 0.5f);
+		Host.Run (1);
+		ball.Throw (new Vector3 (250, 0, 0), 0.5f);
+		Host.Run (1);
+		Assert.Equal (new[] { "in", "floor", "in", "in" }, log.got);
+		Assert.InRange (ball.transform.position.x, 130, 250);
 	}
 
 	[Fact]
