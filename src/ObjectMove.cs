@@ -113,6 +113,7 @@ public class ObjectMove : ObjBase {
 		
 		bool stopTo = false;
 		bool stopFrom = false;
+		bool wasOnMove = this.onMove;
 		// Bounds are tested on x only, so a path with moveFrom.x == moveTo.x never triggers either
 		// stop.
 		if (dir == moveDir)
@@ -143,8 +144,8 @@ public class ObjectMove : ObjBase {
 		{
 			Debug.Log("stopTo: pos.x="+pos.x+", moveTo.x="+moveTo.x+", moveFrom.x="+moveFrom.x);
 			startTime = Time.time;
-			// Restarts the clock at the far end. The Vector2 converts with z = 0.
-			this.transform.localPosition = this.moveFrom;
+			// Restarts the clock at the far end, at the object's current z.
+			this.transform.localPosition = (Vector3)this.moveFrom + Vector3.forward*this.transform.localPosition.z;
 			
 			if (!this.loop)
 			{
@@ -157,7 +158,7 @@ public class ObjectMove : ObjBase {
 		{
 			Debug.Log("stopFrom: pos.x="+pos.x+", moveTo.x="+moveTo.x+", moveFrom.x="+moveFrom.x);
 			startTime = Time.time;
-			this.transform.localPosition = this.moveTo;
+			this.transform.localPosition = (Vector3)this.moveTo + Vector3.forward*this.transform.localPosition.z;
 			
 			if (!this.loop)
 			{
@@ -167,9 +168,9 @@ public class ObjectMove : ObjBase {
 			Debug.Log ("stopTo: onMove="+this.onMove+" loop="+this.loop);
 		}
 		
-		// In timed mode this happens once per finished non-looping run, because Update stops
-		// calling MoveTo when onMove is false.
-		if (!this.onMove)
+		// Only the step that ends a non-looping run sends it, so tilt mode, which calls MoveTo
+		// whether or not onMove is set, sends it once per run too.
+		if (wasOnMove && !this.onMove)
 		{
 			this.SendMessage(onFinishMessage);
 		}

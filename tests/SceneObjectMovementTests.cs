@@ -42,6 +42,30 @@ public class SceneObjectMovementPathTests : SceneObjectMovementTest
 	}
 
 	[Fact]
+	public void MoveOnTheTiltWrapsAtItsDepthAndReportsOnlyTheEndOfARun ()
+	{
+		ObjectMove move = Make<ObjectMove> ("move", m => {
+			UnderRoot (m);
+			m.moveFrom = new Vector2 (-100, 0);
+			m.moveTo = new Vector2 (100, 0);
+			m.accelerationRate = 1;
+			m.startFromAwake = m.loop = false;
+			m.startMessage = "go";
+			m.onFinishMessage = "moved";
+			m.transform.localPosition = new Vector3 (0, 0, 5);
+		});
+		// 200 units/s: past moveTo at 0.5 s, where it wraps to moveFrom; not started, so no finish message.
+		Host.SetAcceleration (new Vector3 (1, 0, 0));
+		Host.Run (1);
+		Assert.InRange (move.transform.localPosition.x, -100, 0);
+		Assert.Equal (5, move.transform.localPosition.z);
+		Assert.Empty (log.got);
+		log.SendMessage ("go");
+		Host.Run (1.2f);
+		Assert.Equal (new[] { "go", "moved" }, log.got);
+	}
+
+	[Fact]
 	public void AcceleratorFollowsTheTiltAndParksAtTheEnds ()
 	{
 		ObjectMoveAccelerator move = Make<ObjectMoveAccelerator> ("move", m => {
