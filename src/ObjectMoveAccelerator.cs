@@ -141,12 +141,12 @@ public class ObjectMoveAccelerator : ObjBase {
 			startTime = Time.time;
 			
 			// When looping, the object wraps to the opposite end; otherwise it parks at the end it
-			// crossed and stops. No finish message is sent.
+			// crossed and stops, at its current z either way. No finish message is sent.
 			if (this.loop)
-				this.transform.localPosition = this.moveFrom;
+				this.transform.localPosition = (Vector3)this.moveFrom + Vector3.forward*this.transform.localPosition.z;
 			else
 			{
-				this.transform.localPosition = this.moveTo;
+				this.transform.localPosition = (Vector3)this.moveTo + Vector3.forward*this.transform.localPosition.z;
 				this.onMove = false;
 			}
 		} else
@@ -155,10 +155,10 @@ public class ObjectMoveAccelerator : ObjBase {
 			Debug.Log("stopFrom: pos.x="+pos.x+", moveTo.x="+moveTo.x+", moveFrom.x="+moveFrom.x);
 			startTime = Time.time;
 			if (this.loop)
-				this.transform.localPosition = this.moveTo;
+				this.transform.localPosition = (Vector3)this.moveTo + Vector3.forward*this.transform.localPosition.z;
 			else
 			{
-				this.transform.localPosition = this.moveFrom;
+				this.transform.localPosition = (Vector3)this.moveFrom + Vector3.forward*this.transform.localPosition.z;
 				this.onMove = false;
 			}
 		}

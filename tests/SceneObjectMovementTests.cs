@@ -88,7 +88,7 @@ public class SceneObjectMovementPathTests : SceneObjectMovementTest
 		Assert.Equal (1.5f, move.transform.localScale.x, 2);
 		Host.SetAcceleration (new Vector3 (1, 0, 0));
 		Host.Run (1);
-		Assert.Equal (100, move.transform.localPosition.x);
+		Assert.Equal (new Vector3 (100, 0, 5), move.transform.localPosition);
 	}
 
 	[Fact]
