@@ -71,7 +71,8 @@ public class ObjectOnMoveFader : ObjBase
     void Update()
     {
         // Collects objects shown this frame, so a name listed twice is not hidden by a later
-        // out-of-range entry. Earlier entries cannot see later ones.
+        // out-of-range entry. Earlier entries cannot see later ones, so an in-range entry shows
+        // the object again whatever its own flag says.
         System.Collections.ArrayList renderIDs = new System.Collections.ArrayList();
 
         for (int i = 0; i < objs.Length; i++)
@@ -86,7 +87,7 @@ public class ObjectOnMoveFader : ObjBase
 
                 if (pos.x >= startPos.x + r.xMin && pos.x <= startPos.x + r.xMax)
                 {
-                    if (!objsActive[i])
+                    if (!objsActive[i] || !obj.activeSelf)
                     {
                         obj.SetActive(true);
                         objsActive[i] = true;

@@ -186,6 +186,21 @@ public class SceneObjectDisplayVisibilityTests : SceneObjectDisplayTest
 		Assert.True (sign.GetComponent<Collider> ().enabled);
 		Assert.DoesNotContain (Host.Log, l => l.StartsWith ("Exception"));
 	}
+
+	[Fact]
+	public void OnMoveFaderShowsANameListedTwiceWhileItsLaterRangeHoldsIt ()
+	{
+		GameObject sign = Make<BoxCollider> ("sign").gameObject;
+		Painted (sign);
+		ObjectOnMoveFader fader = Make<ObjectOnMoveFader> ("fader", f => {
+			f.objNames = new[] { "sign", "sign" };
+			f.visibleRanges = new[] { new Rect (-400, 0, 200, 1), new Rect (0, 0, 400, 1) };
+		});
+		Host.Step ();
+		fader.transform.localPosition = new Vector3 (200, 0, 0);
+		Host.Step ();
+		Assert.True (sign.activeSelf);
+	}
 }
 
 public class SceneObjectDisplayTouchTests : SceneObjectDisplayTest
