@@ -78,8 +78,10 @@ public class ObjectMoveTo : TouchObject
             Vector3 stopScale = new Vector3(baseScale.x * scaleTo.x,
                 baseScale.y * scaleTo.y, baseScale.z * scaleTo.z);
             // Time is scaled by the remaining distance to keep speed constant. With moveTime 2,
-            // |moveVector| 100 and 50 units left, the tween takes 1 second.
-            float dtime = moveTime * (stopPosition - transform.localPosition).magnitude / moveVector.magnitude;
+            // |moveVector| 100 and 50 units left, the tween takes 1 second. A mover that only
+            // scales (no moveVector) takes moveTime.
+            float dtime = moveVector == Vector3.zero ? moveTime
+                : moveTime * (stopPosition - transform.localPosition).magnitude / moveVector.magnitude;
 
             Go(stopPosition, stopScale, dtime);
         }

@@ -123,6 +123,15 @@ public class SceneObjectMovementPathTests : SceneObjectMovementTest
 	}
 
 	[Fact]
+	public void MoveToWithNoMoveVectorOnlyScales ()
+	{
+		ObjectMoveTo grow = Make<ObjectMoveTo> ("grow", m => { m.scaleTo = new Vector3 (2, 2, 1); m.startOnAwake = true; });
+		Host.Run (0.5f);
+		Assert.InRange (grow.transform.localScale.x, 1.4f, 1.6f);
+		Assert.Equal (Vector3.zero, grow.transform.localPosition);
+	}
+
+	[Fact]
 	public void MoveToGeneratorClonesChildrenIntoMoversOnceOnly ()
 	{
 		ObjectMoveToGenerator gen = Make<ObjectMoveToGenerator> ("leaves", g => {
