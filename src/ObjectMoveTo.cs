@@ -45,7 +45,7 @@ public class ObjectMoveTo : TouchObject
         if (startOnAwake)
             activateOnTap();
     }
-    private void initBase()
+    public void initBase()
     {
         basePos = transform.localPosition;
         baseScale = transform.localScale;

@@ -49,6 +49,8 @@ public class ObjectMoveToGenerator : ObjBase
             ObjectMoveTo mover = obj.GetComponent<ObjectMoveTo>();
             if (mover == null)
                 mover = obj.AddComponent<ObjectMoveTo>();
+            // The base is taken at the new spot, as a mover whose Start has run keeps its old one.
+            mover.initBase();
 
             mover.moveVector = moveVector;
             mover.scaleTo = scaleTo;

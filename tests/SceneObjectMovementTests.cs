@@ -159,6 +159,26 @@ public class SceneObjectMovementPathTests : SceneObjectMovementTest
 		Assert.Equal (3, gen.transform.childCount);
 		Assert.All (drops (), d => Assert.InRange (d, -50, -20));
 	}
+
+	[Fact]
+	public void MoveToGeneratorStartedLateSendsAChildsStartedMoverBackToItsNewSpot ()
+	{
+		ObjectMoveToGenerator gen = Make<ObjectMoveToGenerator> ("leaves", g => {
+			UnderRoot (g);
+			Child (g, "leaf").AddComponent<ObjectMoveTo> ();
+			g.range = new Vector2 (100, 50);
+			g.moveVector = new Vector3 (0, -100, 0);
+			g.messageToStart = "blow";
+		});
+		Transform leaf = gen.transform.GetChild (0);
+		Host.Step ();
+		log.SendMessage ("blow");
+		Vector3 spot = leaf.localPosition;
+		Host.Run (0.5f);
+		Assert.InRange (leaf.localPosition.y - spot.y, -50, -20);
+		Host.Run (2);
+		Assert.Equal (spot, leaf.localPosition);
+	}
 }
 
 public class SceneObjectMovementWanderTests : SceneObjectMovementTest
