@@ -21,8 +21,7 @@ public class ObjectTarget : TouchObject {
 			float dSpeed = speed * Time.deltaTime;
 			myScale.x = Mathf.Max(startScale.x, myScale.x - dSpeed);
 			myScale.y = Mathf.Max(startScale.y, myScale.y - dSpeed);
-			// Z is forced to 1 while shrinking, not restored from startScale.z.
-			myScale.z = 1;
+			myScale.z = Mathf.Max(startScale.z, myScale.z - dSpeed);
 			transform.localScale = myScale;
 		} else {
 			transform.localScale = startScale;
