@@ -233,15 +233,18 @@ public class ObjectBallistic : ObjBase
 	{
 		Vector3 targetPos = pos2;
 		Vector3 fly = pos2 - pos1;
+		float dist = fly.magnitude;
 		Ray r = new Ray(pos1, fly.normalized);
 		RaycastHit[] hits = Physics.RaycastAll(r, fly.magnitude);
 		if(hits != null)
 		{
 			foreach(RaycastHit hitInfo in hits)
 			{
-				if(hitInfo.collider.gameObject.tag == targetTag)
+				// The hits come in no order, so the nearest one is kept.
+				if(hitInfo.collider.gameObject.tag == targetTag && hitInfo.distance <= dist)
 				{
 					targetPos = hitInfo.point;
+					dist = hitInfo.distance;
 				}
 			}
 		}
