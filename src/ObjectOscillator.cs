@@ -113,6 +113,9 @@ public class ObjectOscillator : TouchObject
 
     public void Stop()
     {
+        // Only a running shake has a start position to go back to.
+        if (!isON)
+            return;
         isON = false;
         startTime = 0;
         transform.localPosition = startPosition;
