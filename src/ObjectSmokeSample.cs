@@ -51,6 +51,8 @@ public class ObjectSmokeSample : ObjBase {
 		move ();
 		fade ();
 		if (Time.time - startTime > lifeTime) {
+			// Reading material made this puff its own copy, which is not deleted with it.
+			Destroy (GetComponent<Renderer>().material);
 			ObjBase.Delete(gameObject);
 		}
 	}
