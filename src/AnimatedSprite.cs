@@ -93,8 +93,8 @@ public class AnimatedSprite : TouchObject {
 			goLoop = false;
 		}
 		
-		// Ping-pong turns back here. A one-way loop jumps to firstCader at once, so lastCader
-		// itself is never shown in that mode.
+		// Ping-pong turns back here. A one-way loop shows lastCader, then steps back to firstCader
+		// in one switch, where it turns forward as a ping-pong does.
 		if (currCader == lastCader) {
 			if(frontAndBack){
 				dir = -1;
@@ -102,7 +102,7 @@ public class AnimatedSprite : TouchObject {
 				if (!loop) {
 					dir = 0;
 				}else{
-					currCader = firstCader;
+					dir = firstCader - lastCader;
 					isLoopDelay = true;
 				}
 				goLoop = true;

@@ -73,8 +73,8 @@ public class AnimatedSpriteCaders : TouchObject {
         // and caders[-1] then throws.
         currIndex = Mathf.Min(caders.Length - 1, Mathf.Max(0, currIndex + dir));
 
-        // Ping-pong reverses at the last index. A one-way loop jumps back to index 0, so the last
-        // entry is skipped.
+        // Ping-pong reverses at the last index. A one-way loop shows the last entry, then steps
+        // back to index 0 in one switch, where it turns forward as a ping-pong does.
         if (currIndex == caders.Length - 1) {
             if (frontAndBack) {
                 dir = -1;
@@ -82,7 +82,7 @@ public class AnimatedSpriteCaders : TouchObject {
                 if (!loop) {
                     dir = 0;
                 } else {
-                    currIndex = 0;
+                    dir = -currIndex;
                     isLoopDelay = true;
                 }
             }

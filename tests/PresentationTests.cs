@@ -285,6 +285,16 @@ public class PresentationAnimationTests : PresentationTest
 	}
 
 	[Fact]
+	public void AnimatedSpriteOneWayLoopShowsItsLastFrameThenWaitsOnTheFirst ()
+	{
+		AnimatedSprite anim = Make<AnimatedSprite> ("", a => {
+			a.cadersName = "frame"; a.lastCader = 3; a.startOnAwake = true; a.loop = true; a.frontAndBack = false;
+			a.caderDelay = 0.125f; a.lastCaderDelay = 0.25f; a.loopDelay = 0.5f;
+		}, Sprite ("frame1.png"));
+		Assert.Equal (new[] { "frame1.png*3", "frame2.png*4", "frame3.png*8", "frame1.png*16", "frame2.png*4" }, Watch (() => Pic (anim), 1.2f).Take (5));
+	}
+
+	[Fact]
 	public void AnimatedSpriteCadersStepsItsListOnTaps ()
 	{
 		AnimatedSpriteCaders anim = Tappable<AnimatedSpriteCaders> (a => {
@@ -299,6 +309,16 @@ public class PresentationAnimationTests : PresentationTest
 		Assert.Equal (new[] { "frame3.png", "frame3.png", "frame2.png", "frame2.png", "frame3.png", "frame1.png" }, seen);
 		Assert.True (Logged ("no picture frame4.png in interface"));
 		Assert.False (anim.isPlaying ());
+	}
+
+	[Fact]
+	public void AnimatedSpriteCadersOneWayLoopShowsItsLastFrameThenWaitsOnTheFirst ()
+	{
+		AnimatedSpriteCaders anim = Make<AnimatedSpriteCaders> ("", a => {
+			a.cadersName = "frame"; a.caders = new[] { 1, 2, 3 }; a.startOnAwake = true; a.loop = true; a.frontAndBack = false;
+			a.caderDelay = 0.125f; a.lastCaderDelay = 0.25f; a.loopDelay = 0.5f;
+		}, Sprite ("frame1.png"));
+		Assert.Equal (new[] { "frame1.png*3", "frame2.png*4", "frame3.png*8", "frame1.png*16", "frame2.png*4" }, Watch (() => Pic (anim), 1.2f).Take (5));
 	}
 
 	[Fact]
