@@ -122,6 +122,10 @@ public class ObjectSlider : TouchObject {
 		if (slideNum >= slideCount && dir > 0) {
 			dir = -1;
 		}
+		// Back at slide 1 the direction turns forward again, for a loop or the next tap.
+		if (slideNum <= 1 && dir < 0) {
+			dir = +1;
+		}
 		// Unless looping, playback ends once slide 1 is reached again.
 		if ((slideNum <= 1) && !loop) {
 			isPlay = false;

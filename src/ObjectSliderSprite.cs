@@ -123,6 +123,10 @@ public class ObjectSliderSprite : TouchObject {
 		if (slideNum >= slideCount && dir > 0) {
 			dir = -1;
 		}
+		// Back at slide 1 the direction turns forward again, for a loop or the next tap.
+		if (slideNum <= 1 && dir < 0) {
+			dir = +1;
+		}
 		if ((slideNum <= 1) && !loop) {
 			isPlay = false;
 		}

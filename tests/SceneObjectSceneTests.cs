@@ -82,6 +82,19 @@ public class SceneObjectSceneMenuTests : SceneObjectTest
 		Assert.Equal (new object[] { "page1(Clone)", "page2(Clone)", "", "page2(Clone)", "page1(Clone)" }, Runs (() => Shown (slider), 4));
 	}
 
+	[Fact]
+	public void LoopingSliderTurnsForwardAgainAtTheFirstSlide ()
+	{
+		ObjectSlider slider = Make<ObjectSlider> ("slider", s => {
+			s.gameObject.AddComponent<BoxCollider> ();
+			s.slideName = Prefabs ("page1", "page2") + "page";
+			s.slideCount = 2;
+			s.loop = true;
+		});
+		Tap (slider);
+		Assert.Equal (new object[] { "page1(Clone)", "page2(Clone)", "page1(Clone)", "page2(Clone)" }, Runs (() => Shown (slider), 2.4f));
+	}
+
 
 	[Fact]
 	public void StateShowsForItsDurationThenTheBaseReturnsEvenWhenItsPrefabIsMissing ()

@@ -225,6 +225,16 @@ public class SceneObjectSliderSpriteTests : SceneObjectTest
 		Tap (slider);
 		Assert.Equal ("frame3.png", slider.GetComponentInChildren<SpriteTextureMap2D> ().getPictureName ());
 	}
+
+	[Fact]
+	public void LoopTurnsForwardAgainAtTheFirstFrame ()
+	{
+		ObjectSliderSprite slider = Slider ();
+		slider.loop = true;
+		Tap (slider);
+		Assert.Equal (new object[] { "frame1.png", "frame2.png", "frame3.png", "frame2.png", "frame1.png", "frame2.png" },
+			Runs (() => slider.GetComponentInChildren<SpriteTextureMap2D> ()?.getPictureName (), 3));
+	}
 }
 
 public class SceneObjectCollideTests : SceneObjectTest
