@@ -21,12 +21,12 @@ public class HelpFinger_Line : MonoBehaviour {
 	}
 
 	private void FadeOut() {
-		iTween.FadeTo(Pointer, iTween.Hash("alpha", 0, "time", moveTime, "oncompletetarget", gameObject, "oncomplete", "FadeIn"));
+		iTween.FadeTo(Pointer, iTween.Hash("alpha", 0, "time", fadeTime, "oncompletetarget", gameObject, "oncomplete", "FadeIn"));
 	}
 	
 	private void FadeIn() {
 		Pointer.transform.position = posFrom;
-		iTween.FadeTo(Pointer, iTween.Hash("alpha", 1, "time", moveTime, "oncompletetarget", gameObject, "oncomplete", "MoveTo"));
+		iTween.FadeTo(Pointer, iTween.Hash("alpha", 1, "time", fadeTime, "oncompletetarget", gameObject, "oncomplete", "MoveTo"));
 	}
 	
 	public void Hide() {

@@ -239,7 +239,7 @@ public partial class ObjectText : ObjBase
 	/// </summary>
 	public void redraw ()
 	{
-        Quaternion oldRot = new Quaternion();
+        Quaternion oldRot = Quaternion.identity;
         if (textObject!=null) oldRot = textObject.transform.rotation;
         if (width>0)
         {
