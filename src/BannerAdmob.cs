@@ -129,6 +129,8 @@ public class BannerAdmob : BANNER {
 	// Close Banner
 	public override void hideBanner () {
 		visible = false;
+		// A pending 7 s retry would show the AdMob or the fallback banner again.
+		lastRequestTime = -1;
 		bannerView.Hide();
 		OutDebug("BannerAdmobAndroid.hideBanner - BANNER OFF");
 	}
@@ -172,6 +174,10 @@ public class BannerAdmob : BANNER {
 	void OnAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
 	{
 		Debug.LogWarning("BannerAdmobAndroid.OnAdFailedToLoad -- FAILED RECEIVE -- args = " + ((args != null) ? args.ToString() : "NULL"));
+		// A banner hidden while it loaded wants no retry and no fallback.
+		if(!visible) {
+			return;
+		}
 		// Setting visible false lets the next retry pass the guard in showBanner and load again.
 		visible = false;
 		lastRequestTime = Time.time;

@@ -318,6 +318,25 @@ public class ServicesTests : EngineTest
 	}
 
 	[Fact]
+	public void Ads_AdmobFails_HiddenBannersStayHidden_NoRetryOrFallback ()
+	{
+		MobileAds.LoadsFail = true;
+		SaveAdsConfig (new RecordAdsData { ads_id = "house", banner_url = "http://ads.example/banner.png" });
+		Boot ();
+		Assert.True (Await (() => BANNER.providerMyAds != null && BANNER.providerMyAds.isVisible ()));
+		// Hidden after the fallback came: the 7 s retry does not bring it back.
+		BANNER.HideBanner ();
+		Host.Run (10);
+		Assert.False (BANNER.providerMyAds.isVisible ());
+		// Shown, then hidden before the load fails: no fallback either.
+		MobileAds.LoadSeconds = 1;
+		BANNER.ShowBanner ();
+		BANNER.HideBanner ();
+		Host.Run (10);
+		Assert.False (BANNER.providerMyAds.isVisible ());
+	}
+
+	[Fact]
 	public void Ads_RewardedVideo_UnityAds_RequiredAfterDelay_CallsBackWatched ()
 	{
 		Boot ();
