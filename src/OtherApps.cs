@@ -218,9 +218,10 @@ public class OtherApps : XMLStoreClass
     private string getIconFileName (int index)
     {
         string basePath = getPath();
-        // The icon URL becomes part of the local path; paths that resolve outside the storage
-        // folder give null, and nothing is saved for them.
-        string fileName = basePath+recordApps.apps[index].icon_url+".png";
+        // The icon URL names a file in the storage folder, each character that a file name cannot
+        // hold (such as '/') made '_'; paths that resolve outside the folder give null, and nothing
+        // is saved for them.
+        string fileName = basePath+string.Join("_", recordApps.apps[index].icon_url.Split(Path.GetInvalidFileNameChars()))+".png";
         try
         {
             string baseFull = Path.GetFullPath(string.IsNullOrEmpty(basePath) ? "." : basePath);

@@ -529,6 +529,17 @@ public class ServicesTests : EngineTest
 		Assert.All (got.Value, Assert.Null);
 	}
 
+	[Fact]
+	public void OtherApps_IconAtAWebAddress_IsLoadedAndSaved ()
+	{
+		const string xml = "<RecordApps><apps><RecordAppsData><app_id>app.one</app_id><icon_url>http://icons.example/big/icon-one</icon_url>"
+			+ "</RecordAppsData></apps></RecordApps>";
+		using (new Proxy (url => url == Catalog + "other-apps.xml" ? Encoding.UTF8.GetBytes (xml) : url == "http://icons.example/big/icon-one" ? Png (5, 5) : null))
+			Assert.Equal (5, GetApps ().Value[0].width);
+		NewSession (); // the server down: the saved icon
+		Assert.Equal (5, GetApps ().Value[0].width);
+	}
+
 	// ---- 6. preload ---------------------------------------------------------------------------------
 
 	static GooglePlayPreload Preload (List<string> loaded)
