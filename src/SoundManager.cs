@@ -105,6 +105,7 @@ public class SoundManager : ObjBase {
 				randomClips.Add(clip);
 			}
 			busy = false;
+			endSound = false;
 		}
 	}
 
@@ -198,8 +199,8 @@ public class SoundManager : ObjBase {
 	void Update ()
 	{		 
 		// When idle, plays the next rotation clip, or replays the current clip if the rotation is
-		// empty.
-		if (busy == false && audioSource != null && audioSource.isPlaying == false && muteSounds == false) {		
+		// empty; after stopSound, only a new start plays again.
+		if (busy == false && endSound == false && audioSource != null && audioSource.isPlaying == false && muteSounds == false) {		
 			AudioClip clip = null;
 			if (randomClips != null && randomClips.Count > 0) {
 				clip = randomClips[0];

@@ -553,6 +553,19 @@ public class PresentationSoundTests : PresentationTest
 	}
 
 	[Fact]
+	public void StoppedMusicStaysStoppedUntilStartedAgain ()
+	{
+		SoundManager.init ();
+		SoundManager.MANAGER.AddSound (Clip ("music-a"));
+		Host.Run (0.2f);
+		SoundManager.MANAGER.stopSound ();
+		Host.Run (3);
+		Assert.Single (Host.Sounds);
+		SoundManager.MANAGER.startSound ();
+		Assert.Equal (new[] { "music-a", "music-a" }, Host.Sounds);
+	}
+
+	[Fact]
 	public void TheMusicButtonSilencesATuneWithNoRotation ()
 	{
 		SoundManager.init ();
