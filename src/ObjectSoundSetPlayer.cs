@@ -28,6 +28,7 @@ public class ObjectSoundSetPlayer : ObjBase {
 	}
 
 	void OnDisable(){
+		started = false;
 		if (iePlayNext != null) {
 			StopCoroutine (iePlayNext);
 		}

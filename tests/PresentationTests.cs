@@ -655,6 +655,21 @@ public class PresentationSoundTests : PresentationTest
 	}
 
 	[Fact]
+	public void ObjectSoundSetPlayerStartsAgainAfterItWasTurnedOff ()
+	{
+		ObjectSoundSetPlayer set = UnderRoot (Make<ObjectSoundSetPlayer> ("set", p => {
+			p.clips = new[] { Clip ("bird-a") }; p.delay = 0.5f; p.messageToStart = "SING";
+		}));
+		set.SendMessage ("SING");
+		Host.Run (0.6f);
+		set.enabled = false;
+		set.enabled = true;
+		set.SendMessage ("SING");
+		Host.Run (0.6f);
+		Assert.Equal (2, Host.Sounds.Count);
+	}
+
+	[Fact]
 	public void SfxActivateShowsPlaysAndFadesOut ()
 	{
 		SFX sfx = Make<SFX> ("", s => { s.fade = true; s.onActivateAudio = Clip ("boom"); }, Sprite ("frame1.png"));
