@@ -33,7 +33,7 @@ public class AudioPlayer : ObjBase {
     }
 
     /// <summary>
-    /// The delay stored here is never read by Update.
+    /// Update counts the delay down once the item is next, and starts the clip when it runs out.
     /// </summary>
     private class ListItem {
         public AudioClip clip;
@@ -75,7 +75,7 @@ public class AudioPlayer : ObjBase {
                 }
                 currItem = null;
             }
-            if (audioList.Count > 0) {
+            if (audioList.Count > 0 && (((ListItem)audioList[0]).delay -= Time.deltaTime) <= 0) {
                 currItem = (ListItem)audioList[0];
                 playAudioVoice(currItem.clip);
                 audioList.RemoveAt(0);

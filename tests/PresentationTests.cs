@@ -598,6 +598,16 @@ public class PresentationSoundTests : PresentationTest
 	}
 
 	[Fact]
+	public void AudioPlayerWaitsTheDelayBeforeAClip ()
+	{
+		AudioPlayer.PlayAudio (Clip ("voice-a"), null, 1);
+		Host.Run (0.8f);
+		Assert.Empty (Host.Sounds);
+		Host.Run (0.4f);
+		Assert.Equal (new[] { "voice-a" }, Host.Sounds);
+	}
+
+	[Fact]
 	public void AudioClipSetDrawsEveryClipAndWaitsForThePlayingOne ()
 	{
 		var set = new AudioClipSet { objBase = Make<ObjBase> ("obj"), audioClips = new[] { Clip ("step-a"), Clip ("step-b") } };
