@@ -99,7 +99,15 @@ public class OtherApps : XMLStoreClass
 			settings.DtdProcessing = DtdProcessing.Ignore;
 			settings.XmlResolver = null;
 			XmlReader reader = XmlReader.Create(s, settings);
-			object res = x.Deserialize(reader);
+			object res = null;
+			// A body that is not the catalogue counts as a failed download.
+			try
+			{
+				res = x.Deserialize(reader);
+			}
+			catch (System.InvalidOperationException)
+			{
+			}
 			reader.Close();
 			s.Close();
             Debug.Log("www: "+www.text);
