@@ -62,7 +62,7 @@ public class GooglePlayPreload : ObjBase
             // appears.
             if (mainPath == null)
             {
-                SetSigns(true);
+                SetSigns(false);
 
                 GooglePlayDownloader.FetchOBB();
 
