@@ -99,7 +99,15 @@ public class OtherApps : XMLStoreClass
 			settings.DtdProcessing = DtdProcessing.Ignore;
 			settings.XmlResolver = null;
 			XmlReader reader = XmlReader.Create(s, settings);
-			object res = x.Deserialize(reader);
+			object res = null;
+			// A body that is not the catalogue counts as a failed download.
+			try
+			{
+				res = x.Deserialize(reader);
+			}
+			catch (System.InvalidOperationException)
+			{
+			}
 			reader.Close();
 			s.Close();
             Debug.Log("www: "+www.text);
@@ -218,9 +226,10 @@ public class OtherApps : XMLStoreClass
     private string getIconFileName (int index)
     {
         string basePath = getPath();
-        // The icon URL becomes part of the local path; paths that resolve outside the storage
-        // folder give null, and nothing is saved for them.
-        string fileName = basePath+recordApps.apps[index].icon_url+".png";
+        // The icon URL names a file in the storage folder, each character that a file name cannot
+        // hold (such as '/') made '_'; paths that resolve outside the folder give null, and nothing
+        // is saved for them.
+        string fileName = basePath+string.Join("_", recordApps.apps[index].icon_url.Split(Path.GetInvalidFileNameChars()))+".png";
         try
         {
             string baseFull = Path.GetFullPath(string.IsNullOrEmpty(basePath) ? "." : basePath);

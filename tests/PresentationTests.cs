@@ -573,6 +573,19 @@ public class PresentationSoundTests : PresentationTest
 	}
 
 	[Fact]
+	public void StoppedMusicStaysStoppedUntilStartedAgain ()
+	{
+		SoundManager.init ();
+		SoundManager.MANAGER.AddSound (Clip ("music-a"));
+		Host.Run (0.2f);
+		SoundManager.MANAGER.stopSound ();
+		Host.Run (3);
+		Assert.Single (Host.Sounds);
+		SoundManager.MANAGER.startSound ();
+		Assert.Equal (new[] { "music-a", "music-a" }, Host.Sounds);
+	}
+
+	[Fact]
 	public void TheMusicButtonSilencesATuneWithNoRotation ()
 	{
 		SoundManager.init ();
@@ -602,6 +615,16 @@ public class PresentationSoundTests : PresentationTest
 		Host.Run (2);
 		Assert.Equal (new[] { "voice-a", "voice-b" }, Host.Sounds);
 		Assert.Equal (new[] { "a", "none", "b" }, done);
+	}
+
+	[Fact]
+	public void AudioPlayerWaitsTheDelayBeforeAClip ()
+	{
+		AudioPlayer.PlayAudio (Clip ("voice-a"), null, 1);
+		Host.Run (0.8f);
+		Assert.Empty (Host.Sounds);
+		Host.Run (0.4f);
+		Assert.Equal (new[] { "voice-a" }, Host.Sounds);
 	}
 
 	[Fact]
@@ -658,6 +681,21 @@ public class PresentationSoundTests : PresentationTest
 		Assert.Equal (new[] { "BIRD-A" }, log.got);
 		log.SendMessage ("QUIET");
 		Host.Run (3);
+		Assert.Equal (2, Host.Sounds.Count);
+	}
+
+	[Fact]
+	public void ObjectSoundSetPlayerStartsAgainAfterItWasTurnedOff ()
+	{
+		ObjectSoundSetPlayer set = UnderRoot (Make<ObjectSoundSetPlayer> ("set", p => {
+			p.clips = new[] { Clip ("bird-a") }; p.delay = 0.5f; p.messageToStart = "SING";
+		}));
+		set.SendMessage ("SING");
+		Host.Run (0.6f);
+		set.enabled = false;
+		set.enabled = true;
+		set.SendMessage ("SING");
+		Host.Run (0.6f);
 		Assert.Equal (2, Host.Sounds.Count);
 	}
 

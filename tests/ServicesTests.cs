@@ -318,6 +318,25 @@ public class ServicesTests : EngineTest
 	}
 
 	[Fact]
+	public void Ads_AdmobFails_HiddenBannersStayHidden_NoRetryOrFallback ()
+	{
+		MobileAds.LoadsFail = true;
+		SaveAdsConfig (new RecordAdsData { ads_id = "house", banner_url = "http://ads.example/banner.png" });
+		Boot ();
+		Assert.True (Await (() => BANNER.providerMyAds != null && BANNER.providerMyAds.isVisible ()));
+		// Hidden after the fallback came: the 7 s retry does not bring it back.
+		BANNER.HideBanner ();
+		Host.Run (10);
+		Assert.False (BANNER.providerMyAds.isVisible ());
+		// Shown, then hidden before the load fails: no fallback either.
+		MobileAds.LoadSeconds = 1;
+		BANNER.ShowBanner ();
+		BANNER.HideBanner ();
+		Host.Run (10);
+		Assert.False (BANNER.providerMyAds.isVisible ());
+	}
+
+	[Fact]
 	public void Ads_RewardedVideo_UnityAds_RequiredAfterDelay_CallsBackWatched ()
 	{
 		Boot ();
@@ -508,6 +527,17 @@ public class ServicesTests : EngineTest
 		got = GetApps ();
 		Assert.Equal (RecordApps.appsLocal.Select (a => a.app_id), got.Key.apps.Select (a => a.app_id));
 		Assert.All (got.Value, Assert.Null);
+	}
+
+	[Fact]
+	public void OtherApps_IconAtAWebAddress_IsLoadedAndSaved ()
+	{
+		const string xml = "<RecordApps><apps><RecordAppsData><app_id>app.one</app_id><icon_url>http://icons.example/big/icon-one</icon_url>"
+			+ "</RecordAppsData></apps></RecordApps>";
+		using (new Proxy (url => url == Catalog + "other-apps.xml" ? Encoding.UTF8.GetBytes (xml) : url == "http://icons.example/big/icon-one" ? Png (5, 5) : null))
+			Assert.Equal (5, GetApps ().Value[0].width);
+		NewSession (); // the server down: the saved icon
+		Assert.Equal (5, GetApps ().Value[0].width);
 	}
 
 	// ---- 6. preload ---------------------------------------------------------------------------------
