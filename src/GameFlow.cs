@@ -54,7 +54,7 @@ public class GameFlow
 
 		RecordAction found = null;
 
-		for (int i = 0; i < path.Count; i++)
+		for (int i = 0; i < path.Count && found == null; i++)
 		{
 			if(path[i] != null)
 			{
@@ -62,7 +62,7 @@ public class GameFlow
 				{
 					// An uncompleted gate is skipped over. The search moves ahead to the first
 					// later uncompleted non-gate action, with task text if with_task is set. The
-					// break only leaves the inner loop, so a later outer step can overwrite found.
+					// break only leaves the inner loop; the outer loop stops once found is set.
 					if(path[i].gate_location_id != null && i < path.Count - 1)
 					{
 						for (int j = i + 1; j < path.Count; j++)

@@ -549,6 +549,8 @@ public class LocationTests : EngineTest
 		Assert.Null (GameFlow.GetNext ("loc_nowhere"));
 		Complete ("action-intro");
 		Assert.Equal ("action-intro-ezhik", GameFlow.GetNext ().id);
+		Complete ("action-intro-ezhik");    // past the open gates, action-lift and the pipes have no task text
+		Assert.Equal ("action-air", GameFlow.GetNext (true).id);
 	}
 
 	[Fact]
