@@ -811,6 +811,10 @@ public class Node
 
                 path.AddRange(shortestPath);
             }
+            else
+            {
+                return null;
+            }
         }
 
         return path;

@@ -370,6 +370,15 @@ public class LocationTests : EngineTest
 		Assert.Null (c.Remove ().GetNext ("c"));
 	}
 
+	[Fact]
+	public void NodePathPassesOverABranchThatEndsShortOfTheTarget ()
+	{
+		Node a = new Node ("a"), b = new Node ("b"), c = new Node ("c"), d = new Node ("d");
+		a.addNodes (new[] { b, c });    // b has no neighbours at all
+		c.addNode (d);
+		Assert.Equal (new[] { "a", "c", "d" }, Names (Node.GetPath (a, d)));
+	}
+
 	// ---- 2. Person
 
 	[Fact]
