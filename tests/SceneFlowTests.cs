@@ -406,6 +406,24 @@ public class SceneFlowDarknessTests : SceneFlowTest
 	}
 
 	[Fact]
+	public void AFadeUpDuringAFadeDownWaitsItsOwnTimeAndStaysShown ()
+	{
+		Boot ();
+		Darkness d = Darkness.DARKNESS;
+		var calls = new List<string> ();
+		Darkness.riseDarkness (null);
+		Host.Run (1.1f);
+		Darkness.downDarkness (() => calls.Add ("down"));
+		Host.Run (0.5f);
+		Darkness.riseDarkness (() => calls.Add ("up"));
+		Host.Run (0.7f);    // past the fade-down's time
+		Assert.True (calls.Count == 0 && d.getAlpha () == 1 && d.gameObject.activeSelf);
+		Host.Run (0.4f);
+		Assert.Equal (new[] { "up" }, calls);
+		Assert.True (d.getAlpha () == 1 && d.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void ADarknessFadesOnItsMessages ()
 	{
 		Boot ();
