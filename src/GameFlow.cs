@@ -28,8 +28,8 @@ public class GameFlow
 		List<RecordAction> path = GetGamePath();
 
 		// This returns the first uncompleted action that carries task text, gates included, in
-		// path order.
-		for (int i = 0; i < path.Count; i++)
+		// path order; with no path built there is none.
+		for (int i = 0; path != null && i < path.Count; i++)
 		{
 			if(path[i] != null)
 			{
@@ -54,7 +54,7 @@ public class GameFlow
 
 		RecordAction found = null;
 
-		for (int i = 0; i < path.Count && found == null; i++)
+		for (int i = 0; path != null && i < path.Count && found == null; i++)
 		{
 			if(path[i] != null)
 			{

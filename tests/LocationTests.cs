@@ -570,4 +570,15 @@ public class LocationTests : EngineTest
 		}
 		Assert.Equal ("action-gate-barash-from-mountains", GameFlow.GetNext ("loc_mountain").id);
 	}
+
+	[Fact]
+	public void QuestFlowWithNoRouteToTheLastActionHasNoNextAction ()
+	{
+		SetStatic (typeof (ACTIONS), "actions_list", new List<RecordAction> {
+			new RecordAction { id = "a", location_id = "loc_device", gameStart = true },
+			new RecordAction { id = "b", location_id = "loc_kar", gameOver = true } });
+		Assert.Null (GameFlow.GetNextWithTask ());
+		Assert.Null (GameFlow.GetNext ("loc_device"));
+		Assert.Equal (4, Host.Log.RemoveAll (l => l == "Error: no path from a to b" || l == "Error: no path was built!"));
+	}
 }
