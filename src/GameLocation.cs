@@ -300,7 +300,7 @@ public class GameLocation : Game
 
                         another_person.gameObject.SetActive(true);
 
-                        another_person.SetMode(item.persEnabledMode);
+                        another_person.SetMode(item != null ? item.persEnabledMode : Person.Mode.Front);
                         another_person.SetState(Person.State.IDLE);
 
                         Interface.Instance.CheckButtonsPers();
