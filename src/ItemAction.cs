@@ -442,7 +442,7 @@ public class ItemAction : TouchObject {
             this.onComplete = onComplete;
             //fail
             if ((persFailType == Person.PersType.Unknown) || (person != null && person.type == persFailType)) {
-                if (persHide && failDuration > 0) {
+                if (person != null && persHide && failDuration > 0) {
                     StartCoroutine(IEHidePers(0.1f));
                 }
                 if (person != null) {
