@@ -355,6 +355,7 @@ public class ProgressBar : ObjBase
     public virtual void Reset()
     {
         currCount = 0;
+        addCountSumm = 0;
 
         if (itemsCrossed != null)
         {
