@@ -236,9 +236,9 @@ public static object LoadFromXml (Type type, string fileName)
 				OutDebug ("+++++++ start loading: " + fileName);
 				try {
 						XmlSerializer xs = new XmlSerializer (type);
-						FileStream file = File.Open (fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-						res = xs.Deserialize (file);
-						file.Close ();
+						using (FileStream file = File.Open (fileName, FileMode.Open, FileAccess.Read, FileShare.Read)) {
+								res = xs.Deserialize (file);
+						}
 				} catch (Exception e) {
 						OutDebug ("!!!! Could Not Serialize object from " + fileName + ", exception: " + e);
 				}
