@@ -370,6 +370,15 @@ public class LocationTests : EngineTest
 		Assert.Null (c.Remove ().GetNext ("c"));
 	}
 
+	[Fact]
+	public void NodePathPassesOverABranchThatEndsShortOfTheTarget ()
+	{
+		Node a = new Node ("a"), b = new Node ("b"), c = new Node ("c"), d = new Node ("d");
+		a.addNodes (new[] { b, c });    // b has no neighbours at all
+		c.addNode (d);
+		Assert.Equal (new[] { "a", "c", "d" }, Names (Node.GetPath (a, d)));
+	}
+
 	// ---- 2. Person
 
 	[Fact]
@@ -549,6 +558,8 @@ public class LocationTests : EngineTest
 		Assert.Null (GameFlow.GetNext ("loc_nowhere"));
 		Complete ("action-intro");
 		Assert.Equal ("action-intro-ezhik", GameFlow.GetNext ().id);
+		Complete ("action-intro-ezhik");    // past the open gates, action-lift and the pipes have no task text
+		Assert.Equal ("action-air", GameFlow.GetNext (true).id);
 	}
 
 	[Fact]
@@ -558,5 +569,16 @@ public class LocationTests : EngineTest
 			GameFlow.GetNext ("loc_mountain");
 		}
 		Assert.Equal ("action-gate-barash-from-mountains", GameFlow.GetNext ("loc_mountain").id);
+	}
+
+	[Fact]
+	public void QuestFlowWithNoRouteToTheLastActionHasNoNextAction ()
+	{
+		SetStatic (typeof (ACTIONS), "actions_list", new List<RecordAction> {
+			new RecordAction { id = "a", location_id = "loc_device", gameStart = true },
+			new RecordAction { id = "b", location_id = "loc_kar", gameOver = true } });
+		Assert.Null (GameFlow.GetNextWithTask ());
+		Assert.Null (GameFlow.GetNext ("loc_device"));
+		Assert.Equal (4, Host.Log.RemoveAll (l => l == "Error: no path from a to b" || l == "Error: no path was built!"));
 	}
 }
