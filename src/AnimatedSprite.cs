@@ -151,12 +151,15 @@ public class AnimatedSprite : TouchObject {
 	}
 	
 	/// <summary>
-	/// Restarts from firstCader only when stopped. Calling it while already playing has no effect.
+	/// Restarts from firstCader only when stopped, showing it for its full delay. Calling it while
+	/// already playing has no effect.
 	/// </summary>
 	public void Play(){
 		if (dir == 0) {
 			dir = 1;
 			currCader = firstCader;
+			lastCaderTime = Time.time;
+			updateCader();
 		}
 	}
 	

@@ -276,8 +276,11 @@ public class PresentationAnimationTests : PresentationTest
 			Watch (() => Pic (anim), 1.6f).Take (7));
 		anim.SendMessage ("STOP");
 		Assert.Equal (new[] { "frame1.png*16" }, Watch (() => Pic (anim), 0.5f));
+		// Played again, it shows the first frame for its delay before it goes on.
 		anim.SendMessage ("GO");
 		Host.Step ();
+		Assert.Equal ("frame1.png", Pic (anim));
+		Host.Run (0.5f);
 		Assert.Equal ("frame2.png", Pic (anim));
 		anim.SendMessage ("RESET");
 		Assert.Equal ("frame1.png", Pic (anim));
