@@ -141,12 +141,14 @@ public class ObjectBallistic : ObjBase
 	
 	/// <summary>
 	/// Solves for the velocity that reaches target after dt·timeRate. Example: a dx of 10 over a
-	/// scaled dt of 2 gives vx 5, and vy adds g·dt/2 to cancel the fall.
+	/// scaled dt of 2 gives vx 5, and vy adds g·dt/2 to cancel the fall. It is solved in the
+	/// parent's space, where the flight moves localPosition.
 	/// </summary>
 	public void Throw(Vector3 target, float dt, Vector3 targetPlace)
 	{
 		dt *= timeRate;
-		Vector3 pos = transform.position;
+		Vector3 pos = transform.localPosition;
+		if(transform.parent != null) target = transform.parent.InverseTransformPoint(target);
 		float vx = (target.x - pos.x) / (dt);
 		float vy = (target.y - pos.y) / (dt) + (g * dt / 2);
 		velocity = new Vector3(vx, vy);
