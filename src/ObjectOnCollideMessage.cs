@@ -14,16 +14,16 @@ public class ObjectOnCollideMessage : ObjBase
         // empty or null).
         if (onCollisionMessage != null)
         {
-            bool flag = true;
+            bool sendIt = true;
             for(int i = 0; ignoredNames != null && i < ignoredNames.Length; i++)
             {
                 if (ignoredNames[i] == collision.collider.name)
                 {
-                    flag = false;
+                    sendIt = false;
                 }
             }
 
-            if (flag)
+            if (sendIt)
             {
                 Debug.Log(collision.collider.name);
                 this.SendMessage(onCollisionMessage);
