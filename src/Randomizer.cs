@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class Randomizer {
 
-    ArrayList array;
+    ArrayList pool;
 
     int minValue = -1;
     int maxValue = 1;
@@ -28,17 +28,17 @@ public class Randomizer {
 
 	public void Reset()
     {
-        array = new ArrayList();
+        pool = new ArrayList();
         if (minValue < maxValue)
         {
             for (int i = minValue; i < maxValue; i++)
             {
-                array.Add(i);
+                pool.Add(i);
             }
         }
         else
         {
-            array.Add(0);
+            pool.Add(0);
         }
     }
 
@@ -46,12 +46,12 @@ public class Randomizer {
     {
         // Random.Range with int arguments excludes the upper bound, so every index in the list can
         // come out.
-        int rnd = Random.Range(0, array.Count);
-        int n = (int)array[rnd];
-        array.RemoveAt(rnd);
+        int rnd = Random.Range(0, pool.Count);
+        int n = (int)pool[rnd];
+        pool.RemoveAt(rnd);
 
         // Refilled as soon as the pool is empty, so a draw never finds the list empty.
-        if (array.Count < 1)
+        if (pool.Count < 1)
         {
             Reset();
         }
