@@ -208,15 +208,15 @@ public class MatrixObjs {
 		// Picks a random start among the four right-angle directions; 0 and 4 both give the same
 		// one, and rounding removes the trig error.
 		float dir = Random.Range(0, 5) * Mathf.PI / 2f;
-		int num = 0;
-		while (num < 4) {
+		int tries = 0;
+		while (tries < 4) {
 			int dx = Mathf.RoundToInt(x + Mathf.Cos(dir));
 			int dy = Mathf.RoundToInt(y + Mathf.Sin(dir));
 			if (IsMovable(dx, dy)) {
 				return new Vector2(dx, dy);
 			}
 			dir = dir + Mathf.PI/2f;
-			num++;
+			tries++;
 		}
 		return new Vector2(x, y);
 	}
