@@ -62,20 +62,20 @@ public class ObjectOscillator : TouchObject
 
     private Vector3 getVector(float dtime)
     {
-        float signX = Mathf.Sin(oscillNum * 2 * Mathf.PI * dtime / actionTime);
+        float sinX = Mathf.Sin(oscillNum * 2 * Mathf.PI * dtime / actionTime);
         // Both axes use the same sine, so the shake runs along one line whose slant comes from the
         // signs and maxDX/maxDY.
-        float signY = Mathf.Sin(oscillNum * 2 * Mathf.PI * dtime / actionTime);
+        float sinY = Mathf.Sin(oscillNum * 2 * Mathf.PI * dtime / actionTime);
 
         // For example, with maxDX 20, actionTime 1 and dtime 0.25, the amplitude is 15.
-        float dx = dirSignX * signX * maxDX * (actionTime - dtime) / actionTime;
-        float dy = dirSignY * signY * maxDY * (actionTime - dtime) / actionTime;
+        float dx = dirSignX * sinX * maxDX * (actionTime - dtime) / actionTime;
+        float dy = dirSignY * sinY * maxDY * (actionTime - dtime) / actionTime;
 
         if (loop)
         {
             // Looping keeps the full amplitude every cycle.
-            dx = dirSignX * maxDX * signX;
-            dy = dirSignY * maxDY * signY;
+            dx = dirSignX * maxDX * sinX;
+            dy = dirSignY * maxDY * sinY;
         }
 
         if (half)
