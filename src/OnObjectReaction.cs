@@ -8,17 +8,17 @@ public class OnObjectReaction : MonoBehaviour {
 
     void Update ()
     {
-        bool a = false;
+        bool inZone = false;
         Vector2 dv = (Vector2)objLook.transform.position-(Vector2)transform.position;
         // A negative zone component makes that axis unlimited.
         float z1 = zone.x<0?float.MaxValue:zone.x;
         float z2 = zone.y<0?float.MaxValue:zone.y;
         if (Mathf.Abs(dv.x)<=z1 && Mathf.Abs(dv.y)<=z2)
-            a = true;
+            inZone = true;
         // objShow is switched only when the state changes, not every frame.
-        if (a!=isActive)
+        if (inZone!=isActive)
         {
-            isActive = a;
+            isActive = inZone;
             SetActive(isActive);
         }
 	}
