@@ -45,7 +45,7 @@ public class ObjectSmoke : ObjBase {
 		// Ten clouds are pre-aged by 0..9 seconds, so smoke is already spread out on the first
 		// frame.
 		for (int i=0; i<10; i++){
-			GameObject sampleObj = generateCloud(i);
+			generateCloud(i);
 		}
 	}
 
@@ -82,7 +82,7 @@ public class ObjectSmoke : ObjBase {
 			
 			if ((Time.time - lastTime) >= generateTime) {
 				lastTime = Time.time;
-				GameObject sampleObj = generateCloud (0);
+				generateCloud (0);
 			}
 
 			// A duration of zero or less means emission never stops by itself.
