@@ -293,8 +293,7 @@ public class ObjectAnimator : TouchObject
 		{
 			activateOnTap();
 		}
-		// messageToForward sets dir to -1 and messageToBack to 1; the assignments are kept as
-		// written.
+		// messageToForward sets dir to -1 and messageToBack to 1.
 		if(message == messageToForward)
 		{
 			dir = -1;
