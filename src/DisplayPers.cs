@@ -34,12 +34,12 @@ public class DisplayPers : MonoBehaviour {
 	}
 
 	private void Update () {
-		bool isSelected = pers == Person.PersType.Krosh || pers == Person.PersType.Ezhik;
-		if (isSelected) {
-			isSelected = !(GetSelectedPers () == pers);
+		bool isShown = pers == Person.PersType.Krosh || pers == Person.PersType.Ezhik;
+		if (isShown) {
+			isShown = !(GetSelectedPers () == pers);
 		}
 
-		float k = isSelected ? 1 : 0;
+		float k = isShown ? 1 : 0;
 		transform.localScale = baseScale * k;
 	}
 }
