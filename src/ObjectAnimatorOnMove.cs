@@ -36,8 +36,8 @@ public class ObjectAnimatorOnMove : ObjBase
 			float dt = Time.time - lastTime;
 			if(dt > 0)
 			{
-				Vector3 localPos = transform.localPosition - lastPos;
-				Vector3 partSpeed = new Vector3(localPos.x * rate.x, localPos.y * rate.y, localPos.z * rate.z);
+				Vector3 move = transform.localPosition - lastPos;
+				Vector3 partSpeed = new Vector3(move.x * rate.x, move.y * rate.y, move.z * rate.z);
 				// Signed sum of the axes, so opposite-direction movement plays the clip backward.
 				// Example: moving 2 on x in 0.5 s with rate x 1 gives speed 4.
 				float speed = (partSpeed.x + partSpeed.y + partSpeed.z) / dt;
