@@ -35,9 +35,9 @@ public class ObjectLocalized : ObjBase {
 		if (map != null)
 		{
 			// Keeps the text before the first dot: "a.b.png" gives "a".
-			string temp = this.basePicName.Split ('.')[0];
+			string nameWithoutExt = this.basePicName.Split ('.')[0];
 			
-			string picName = temp + Tools.getLocalSuffix() + ".png";
+			string picName = nameWithoutExt + Tools.getLocalSuffix() + ".png";
 			Debug.Log ("ObjectLocolized.updateSprite, picName="+picName + " lang=" + this.language);
 			map.setPictureName(picName);
 		}
