@@ -24,8 +24,8 @@ public class ObjectUpperBanner : ObjBase
 	
 	private void Update ()
 	{
-		Vector2 temp = BANNER.getSize();
-		float screenH = temp.y;
+		Vector2 bannerSize = BANNER.getSize();
+		float screenH = bannerSize.y;
 		float camSize = Camera.main.orthographicSize;
 		// Moves again only when the banner height or camera zoom changes.
 		if (screenH!=bannerH || camSize!=cameraSize)
