@@ -135,26 +135,26 @@ public partial class ObjectText : ObjBase
 	/// Lays words left to right. When the line fills more than 80% of width, or forcedScretch is
 	/// set, gaps are widened to justify it: width 500, words 420 over 3 words gives gaps of 40.
 	/// </summary>
-	protected GameObject createLine (ArrayList array, float width, float spaceWidth, bool forcedScretch)
+	protected GameObject createLine (ArrayList words, float width, float spaceWidth, bool forcedScretch)
 	{
 		GameObject line = new GameObject("text-line");
 
         float pos = 0.0f;
         float lineWidth = 0.0f;
-        for (int i = 0; i<array.Count; i++)
+        for (int i = 0; i<words.Count; i++)
         {
-            GameObject childObj = (GameObject)array[i];
+            GameObject childObj = (GameObject)words[i];
             lineWidth += getObjSize(childObj).width*childObj.transform.localScale.x;
         }
 		// A single word is never stretched by the ratio rule, which also keeps the division by
 		// Count-1 off zero.
-		if (forcedScretch || (array.Count>1 && lineWidth/width > 0.8f))
+		if (forcedScretch || (words.Count>1 && lineWidth/width > 0.8f))
 		{
-			spaceWidth = Mathf.Max(0, (width-lineWidth)/(array.Count-1));
+			spaceWidth = Mathf.Max(0, (width-lineWidth)/(words.Count-1));
 		}
-        for (int i = 0; i<array.Count; i++)
+        for (int i = 0; i<words.Count; i++)
         {
-            GameObject childObj = (GameObject)array[i];
+            GameObject childObj = (GameObject)words[i];
             float childSizeX = getObjSize(childObj).width;
             line.transform.localScale = childObj.transform.localScale;
 			childObj.transform.parent = line.transform;
