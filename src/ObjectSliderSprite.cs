@@ -143,15 +143,15 @@ public class ObjectSliderSprite : TouchObject {
 
 		GameObject ret = null;
 		// The picture name is slideName followed by the index, for example "none2.png" for slide 2.
-		string objName = slideName + n.ToString () + ".png";
+		string picName = slideName + n.ToString () + ".png";
 
 
 		GameObject obj = new GameObject();
 		obj.AddComponent<MeshRenderer>();
 		obj.GetComponent<Renderer>().sharedMaterial = mat;
 		obj.AddComponent<SpriteTextureMap2D>();
-		SpriteTextureMap2D mFilter = obj.GetComponent<SpriteTextureMap2D>();
-		mFilter.setPictureName(objName);
+		SpriteTextureMap2D spr = obj.GetComponent<SpriteTextureMap2D>();
+		spr.setPictureName(picName);
 	
 		if (obj.GetComponent<MeshFilter>().mesh != null) {
 			// The configured temporary object is cloned at this position and becomes the child;
