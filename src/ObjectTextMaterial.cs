@@ -11,9 +11,9 @@ public class ObjectTextMaterial : ObjectText
     
 	protected override GameObject getText (int size, FONT.FontType fontType, FONT.Align align, FONT.VAlign valign, string text)
 	{
-		string txtName = fontMaterial.name;
+		string matName = fontMaterial.name;
 		string mTexName = fontMaterial.mainTexture.name;
-		return FONT.getText(size, txtName, mTexName, align, valign, sizeBase, text);
+		return FONT.getText(size, matName, mTexName, align, valign, sizeBase, text);
 	}
     
 	protected override Vector2 getSpaceSize (int size)
