@@ -106,7 +106,7 @@ public class GameFlow
 		{
 			RecordAction action_from = null;
 
-			// If the next action is already in the starting location, it is returned as it stands.
+			// If the next action is already in the starting location, it is the one returned.
 			// Otherwise the first gate on the route from location_from_id is returned, or null if
 			// there is no route.
 			if(next.location_id == location_from_id)

@@ -33,7 +33,7 @@ public class ItemAction : TouchObject {
 
     private AudioClip GetOnFailAudio() {
         if ((AudioOnFail != null) && (AudioOnFail.Count > 0)) {
-            // Created lazily so the randomizer is sized to the clip list as it stands on first
+            // Created lazily so the randomizer is sized to the clip count at the first
             // failure.
             if (rndAudioOnFail == null) {
                 rndAudioOnFail = new Randomizer(AudioOnFail.Count);

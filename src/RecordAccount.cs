@@ -61,7 +61,7 @@ public class RecordAccount
     public int[] puzzle_ixs;
 
     /// <summary>
-    /// Use of this flag is not shown; it is kept as it stands.
+    /// Saved with the account; the game neither sets nor reads it.
     /// </summary>
     public bool xk;
 
