@@ -707,7 +707,7 @@ public class Game : ObjBase
     {
         if (location != null)
         {
-            Sprite pict = (Sprite)Resources.Load<Sprite>("index/" + location.scene_name);
+            Sprite pict = Resources.Load<Sprite>("index/" + location.scene_name);
             return pict;
         }
         return null;

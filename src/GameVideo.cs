@@ -102,7 +102,7 @@ public class GameVideo : Game
 
         // Clip length in seconds plus a one-second margin. Example: 300 frames at 25 fps gives a
         // 13 s timer.
-        float time = (float)player.frameCount / (float)player.frameRate;
+        float time = (float)player.frameCount / player.frameRate;
         ieStop = IEStop(time + 1f);
         StartCoroutine(ieStop);
     }

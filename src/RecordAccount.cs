@@ -168,7 +168,7 @@ public class RecordAction
         // Shares cost_special in proportion to levels_count over cost_summ, rounded. 10 * 3 / 4 =
         // 7.5 gives 8. A zero cost_summ turns into an undefined int value after the float
         // division.
-        return (int)UnityEngine.Mathf.RoundToInt((float)cost_special * levels_count / cost_summ);
+        return UnityEngine.Mathf.RoundToInt((float)cost_special * levels_count / cost_summ);
     }
 
     public string ToString()
