@@ -33,8 +33,7 @@ public class ActionPointer : MonoBehaviour {
     private float endTime = -1.0f;
 
     private RecordAction GetNextAction(string location_id){
-        RecordAction nextAction = GameFlow.GetNext(location_id);
-        return nextAction;
+        return GameFlow.GetNext(location_id);
     }
 
     /// <summary>

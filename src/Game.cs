@@ -202,8 +202,7 @@ public class Game : ObjBase
     private RecordLocation DefineLocation()
     {
         string scene_name = Application.loadedLevelName;
-        RecordLocation res = LOCATIONS.GetRecordLocationBySceneName(scene_name);
-        return res;
+        return LOCATIONS.GetRecordLocationBySceneName(scene_name);
     }
 
     /// <summary>
@@ -707,8 +706,7 @@ public class Game : ObjBase
     {
         if (location != null)
         {
-            Sprite pict = Resources.Load<Sprite>("index/" + location.scene_name);
-            return pict;
+            return Resources.Load<Sprite>("index/" + location.scene_name);
         }
         return null;
     }

@@ -72,8 +72,7 @@ public class GameLocation : Game
                     Node node = action != null ? person.route.GetNode(action.transform.position) : null;
                     if (node != null) 
                     {
-                        Vector3 pos = node.point;
-                        person.transform.position = pos;
+                        person.transform.position = node.point;
                     }
                 }
 

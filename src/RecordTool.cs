@@ -30,8 +30,7 @@ public class RecordTool {
 	/// Loads on every call with no caching; returns null when no sprite exists at "tools/" + skin.
 	/// </summary>
 	public static Sprite GetSprite (string skin) {
-		Sprite spr = Resources.Load<Sprite>("tools/"+skin);
-		return spr;
+		return Resources.Load<Sprite>("tools/"+skin);
 	}
 	/// <summary>
 	/// Returns null both for an unlisted type and for an entry whose skin is null.

@@ -48,9 +48,7 @@ public class Route : MonoBehaviour
 		if (!ready) {
 			Init ();
 		}
-		Node source = null;
-		source = nodes.GetNearestNode (point);
-		return source;
+		return nodes.GetNearestNode (point);
 	}
 
 	public List<Node> GetPath (Node nodeFrom, Node nodeTo)
