@@ -193,7 +193,7 @@ public class Node
     /// <returns>Найденый узел или null</returns>
 	public Node findNode(Vector3 point)
     {
-        zzz = 0;
+        nodesEntered = 0;
         return findNode(this, point);
     }
 
@@ -202,7 +202,7 @@ public class Node
     /// recursive helpers add one per entered node. Past the limit every further call returns null,
     /// so a large graph can give a partial result.
     /// </summary>
-    static float zzz = 0;
+    static float nodesEntered = 0;
     /// <summary>
     /// Depth-first search that returns the first match in the order of each neighbour array.
     /// passedNodes is a throwaway Node whose neighbour array is the visited set, so each node is
@@ -210,8 +210,8 @@ public class Node
     /// </summary>
     private static Node findNode(Node enterNode, Vector3 point, Node passedNodes)
     {
-        zzz++;
-        if (zzz > 1000)
+        nodesEntered++;
+        if (nodesEntered > 1000)
         {
             Debug.LogError("Node: overcycling!");
             return null;
@@ -269,7 +269,7 @@ public class Node
     /// <returns>Найденый узел или null</returns>
     public static Node findNode(Node enterNode, Vector3 point)
     {
-        zzz = 0;
+        nodesEntered = 0;
         return findNode(enterNode, point, null);
     }
 
@@ -365,7 +365,7 @@ public class Node
     /// <param name="precision">Насколько мешать от заданного места</param>
     public Node[] findNodes(Vector3 point, float precision)
     {
-        zzz = 0;
+        nodesEntered = 0;
         return findNodes(this, point, null, precision);
     }
 
@@ -402,8 +402,8 @@ public class Node
     /// <param name="precision">Насколько мешать от заданного места</param>
     private static Node[] findNodes(Node enterNode, Vector3 point, Node passedNodes, float precision)
     {
-        zzz++;
-        if (zzz > 1000)
+        nodesEntered++;
+        if (nodesEntered > 1000)
         {
             Debug.LogError("Node: overcycling!");
             return null;
@@ -485,7 +485,7 @@ public class Node
     /// <param name="point">Координаты</param>
     public static Node[] findNodes(Node enterNode, Vector3 point)
     {
-        zzz = 0;
+        nodesEntered = 0;
         return findNodes(enterNode, point, null);
     }
 
@@ -561,7 +561,7 @@ public class Node
     /// <param name="enterNode">Вход в дерево</param>
     public static List<Node> GetNodeList(Node enterNode)
     {
-        zzz = 0;
+        nodesEntered = 0;
         return GetNodeList(enterNode, null);
     }
 
@@ -570,8 +570,8 @@ public class Node
         // Yields this node first, then each unvisited neighbour's subtree in array order, so every
         // reachable node appears exactly once. The budget here is 10000. Past it the branch yields
         // null and the list is incomplete.
-        zzz++;
-        if (zzz > 10000)
+        nodesEntered++;
+        if (nodesEntered > 10000)
         {
             Debug.LogError("Node: overcycling!");
             return null;
@@ -758,7 +758,7 @@ public class Node
         return nodes;
     }
 
-    static int tmp = 0;
+    static int nodesExpanded = 0;
 
     private static List<Node> GetPath(Node nodeFrom, Node nodeTo, List<Node> doneList)
     {
@@ -774,17 +774,17 @@ public class Node
 
         if (nodeFrom != nodeTo)
         {
-            // tmp counts expanded nodes over the whole search and is reset only by the public
+            // nodesExpanded counts over the whole search and is reset only by the public
             // GetPath. Past 1000 the branch yields null, so on large graphs the result can be
             // longer than the shortest path, or null.
-            if (tmp > 1000)
+            if (nodesExpanded > 1000)
             {
                 Debug.Log("OVERFLOW!");
                 return null;
             }
             if (nodeFrom.nodes != null)
             {
-                tmp++;
+                nodesExpanded++;
                 List<Node> shortestPath = null;
                 foreach (Node childNode in nodeFrom.nodes)
                 {
@@ -830,7 +830,7 @@ public class Node
         // When nodeFrom equals nodeTo the result is a one-node list.
         List<Node> doneList = new List<Node>();
         doneList.Add(nodeFrom);
-        tmp = 0;
+        nodesExpanded = 0;
 
         return GetPath(nodeFrom, nodeTo, doneList);
     }
