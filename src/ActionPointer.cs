@@ -100,17 +100,17 @@ public class ActionPointer : MonoBehaviour {
                 // This is half the visible world width, from the camera's target height and the
                 // screen aspect. Example: at 1920x1080 with targetHeight 10, it is
                 // 0.5*1920*10/1080 ≈ 8.9.
-                float height = 0.5f * Screen.width * Camera2D.targetHeight / Screen.height;
+                float halfWidth = 0.5f * Screen.width * Camera2D.targetHeight / Screen.height;
                 Vector3 coreTargetPos = targetItem.GetCore();
                 Vector3 offsetFromCam = coreTargetPos - Camera.main.transform.position;
 
                 coreTargetPos.z = transform.position.z;
                 // A target outside the view is clamped to the screen edge on its side and keeps
                 // its own y, so the pointer stays visible.
-                if (Mathf.Abs(offsetFromCam.x) < height) {
+                if (Mathf.Abs(offsetFromCam.x) < halfWidth) {
                     transform.position = coreTargetPos;
                 } else {
-                    float posX = Camera.main.transform.position.x + height * Mathf.Sign(offsetFromCam.x);
+                    float posX = Camera.main.transform.position.x + halfWidth * Mathf.Sign(offsetFromCam.x);
                     float posY = coreTargetPos.y;
                     transform.position = new Vector3(posX, posY, coreTargetPos.z);
                 }
