@@ -413,8 +413,8 @@ public class GameLocation : Game
     float GetPersonSize(GameObject person)
     {
         Vector2 v = Vector2.zero;
-        BoxCollider a = person.GetComponent<BoxCollider>();
-        if (a != null) v = a.size;
+        BoxCollider box = person.GetComponent<BoxCollider>();
+        if (box != null) v = box.size;
         Vector3 s = person.transform.lossyScale;
         v = new Vector2(v.x * s.x, v.y * s.y);
         return v.magnitude;
@@ -498,9 +498,9 @@ public class GameLocation : Game
     /// </summary>
     void UpdateCamera(Person pers)
     {
-        float location_width = TouchObject.screenToWorldX(Screen.width);
+        float view_width = TouchObject.screenToWorldX(Screen.width);
 
-        if (location_width < locationWidth)
+        if (view_width < locationWidth)
         {
             float screen_width_half_left = TouchObject.screenToWorldX(-Screen.width / 2f);
             float screen_width_half_right = TouchObject.screenToWorldX(Screen.width / 2f);
