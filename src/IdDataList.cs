@@ -32,12 +32,12 @@ public class IdDataList
 					if(index < 0) addList.Add(add);
 				}
 				if(addList.Count > 0) {
-					IdData[] list2 = new IdData[list.Length + addList.Count];
-					list.CopyTo(list2, 0);
+					IdData[] newList = new IdData[list.Length + addList.Count];
+					list.CopyTo(newList, 0);
 					for(int i=0; i<addList.Count; i++) {
-						list2[i + list.Length] = (IdData)addList[i];
+						newList[i + list.Length] = (IdData)addList[i];
 					}
-					list = list2;
+					list = newList;
 				}
 			}
 		}
@@ -51,10 +51,10 @@ public class IdDataList
 		else {
 			int index = GetIndex(id);
 			if(index < 0) {
-				IdData[] list2 = new IdData[list.Length + 1];
-				list.CopyTo(list2, 0);
-				list2[list2.Length - 1] = idd;
-				list = list2;
+				IdData[] newList = new IdData[list.Length + 1];
+				list.CopyTo(newList, 0);
+				newList[newList.Length - 1] = idd;
+				list = newList;
 			}
 		}
 	}
@@ -80,12 +80,12 @@ public class IdDataList
 		int index = GetIndex(id);
 		if(index >= 0) {
 			if(list.Length > 1) {
-				IdData[] list2 = new IdData[list.Length - 1];
+				IdData[] newList = new IdData[list.Length - 1];
 				for(int i=0; i<list.Length-1; i++) {
-					if(i < index) list2[i] = list[i];
-					if(i >= index) list2[i] = list[i+1];
+					if(i < index) newList[i] = list[i];
+					if(i >= index) newList[i] = list[i+1];
 				}
-				list = list2;
+				list = newList;
 			}
 			else {
 				list = null;
