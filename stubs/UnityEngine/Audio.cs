@@ -45,6 +45,4 @@ namespace UnityEngine
 			else { playing = false; position = 0; }
 		}
 	}
-
-	/// <summary>Nothing is heard; scenes may carry one.</summary>
 }

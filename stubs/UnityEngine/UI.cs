@@ -61,8 +61,6 @@ namespace UnityEngine.UI
 	{
 		public Texture texture;
 	}
-
-	/// <summary>Clicks come from code or a test: onClick.Invoke().</summary>
 }
 
 namespace UnityEngine.EventSystems
