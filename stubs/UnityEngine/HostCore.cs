@@ -75,7 +75,7 @@ namespace UnityEngine
 			timers.Add(new KeyValuePair<double, Action>(clock + seconds, action));
 		}
 
-		/// <summary>One frame: time, input (MEDIA), engine components, Start, the physics steps due (FixedUpdate, then the
+		/// <summary>One frame: time, input, engine components, Start, the physics steps due (FixedUpdate, then the
 		/// Rigidbodies move), Update, timers (After), coroutines, LateUpdate, end-of-frame coroutines, then pending Destroy()s
 		/// and level loads.</summary>
 		public static void Step(float seconds = 1f / 30f)
