@@ -8,7 +8,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool activeSelf0 = true, persistent, inScene;
+		internal bool isActive = true, persistent, inScene;
 		/// <summary>Set while the prefab loader builds a template, which stays out of the scene.</summary>
 		internal static bool buildingAsset;
 
@@ -35,21 +35,21 @@ namespace UnityEngine
 		}
 
 		// ---- activity -------------------------------------------------------------------------------
-		public bool activeSelf => activeSelf0;
+		public bool activeSelf => isActive;
 		public bool activeInHierarchy
 		{
 			get
 			{
 				for (Transform t = transform; t != null; t = t.parentT)
-					if (!t.gameObject.activeSelf0 || t.gameObject.destroyed || t.gameObject.dying) return false;
+					if (!t.gameObject.isActive || t.gameObject.destroyed || t.gameObject.dying) return false;
 				return true;
 			}
 		}
 		/// <summary>Runs Awake (first time), OnEnable or OnDisable on this object and its children as their activity changes.</summary>
 		public void SetActive(bool value)
 		{
-			if (activeSelf0 == value) return;
-			activeSelf0 = value;
+			if (isActive == value) return;
+			isActive = value;
 			Host.Sync(this);
 		}
 

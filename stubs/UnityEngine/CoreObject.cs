@@ -70,7 +70,7 @@ namespace UnityEngine
 		static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
 		{
 			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer };
-			go.activeSelf0 = src.activeSelf;
+			go.isActive = src.activeSelf;
 			Transform st = src.transform;
 			if (st is RectTransform && !(go.transform is RectTransform)) go.AddComponent<RectTransform>();
 			Transform t = go.transform;

@@ -102,7 +102,7 @@ namespace UnityEngine
 		static GameObject Node(JObject j, string defaultName, List<KeyValuePair<Component, JObject>> pending)
 		{
 			var go = new GameObject((string)j["name"] ?? defaultName) { tag = (string)j["tag"] ?? "Untagged", layer = (int?)j["layer"] ?? 0 };
-			go.activeSelf0 = (bool?)j["active"] ?? true;
+			go.isActive = (bool?)j["active"] ?? true;
 			foreach (JObject c in j["components"] ?? new JArray())
 			{
 				Type type = FindType((string)c["type"]) ?? throw new InvalidDataException("unknown component type " + c["type"]);
