@@ -1,4 +1,4 @@
-// Issue 4, location gameplay. A test plays the host's part: it builds a location's objects (camera, GameLocation,
+// Location gameplay. A test plays the host's part: it builds a location's objects (camera, GameLocation,
 // persons, route markers, items with real ACTIONS ids) as its scene would; INTERFACE comes from src/Resources.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 3: scenes, flow, account, menus and HUD as the game runs them. The tests do the host's part: the boot scene
+// Scenes, flow, account, menus and HUD as the game runs them. The tests do the host's part: the boot scene
 // (main camera and ROOT) and the objects of each scene the game loads, set as that scene would set them.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Area F: the animation, visibility and touch behaviours of scene objects, each run from its start through the game's own
+// The animation, visibility and touch behaviours of scene objects, each run from its start through the game's own
 // class on the stand-in engine, with one harmless mistake its own code checks for. Receivers of game messages sit under
 // Root, as a scene's do.
 using System;

@@ -1,4 +1,4 @@
-// Area F: scene objects that fly, turn or keep to the screen, each through the game's own classes on the stand-in
+// Scene objects that fly, turn or keep to the screen, each through the game's own classes on the stand-in
 // engine. The camera shows 1 world unit per pixel, world (0,0) at the screen centre (512,384), on a 1024x768 screen.
 using System.Collections.Generic;
 using UnityEngine;

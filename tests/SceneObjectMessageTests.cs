@@ -1,4 +1,4 @@
-// Area F: the message behaviours (collect, generate, send, on position, on time), the zone reaction
+// The message behaviours (collect, generate, send, on position, on time), the zone reaction
 // and the data helpers (the sliding-tile grid, the tap id list, the shuffle bag), each through the game's own classes
 // on the stand-in engine. Receivers of game messages sit under Root, as in a scene.
 using System;

@@ -1,4 +1,4 @@
-// Area F: the movers (paths, tweens, wanderers, shakes and jumps), each run from its start through the game's own class
+// The movers (paths, tweens, wanderers, shakes and jumps), each run from its start through the game's own class
 // on the stand-in engine, with one harmless mistake each. 1 world unit per pixel, world (0,0) at the screen centre.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Area F: menus, slides, states and effects, each run from its start through the game's own class on the stand-in
+// Menus, slides, states and effects, each run from its start through the game's own class on the stand-in
 // engine, with one harmless mistake its code checks for. Slide and state prefabs are written by the test in its data
 // folder (Resources.Load takes a full path); a prefab that is missing loads as null.
 using System;

@@ -1,5 +1,6 @@
-// Area F: scene object behaviours (the pipe puzzle, debris and the mended slips), each through the game's own classes on
-// the stand-in engine. The camera shows 1 world unit per pixel, world (0,0) at the screen centre (512,384).
+// Scene object behaviours (the pipe puzzle, debris, the animator, the frame slider, collisions, snow, slides and the
+// target), each through the game's own classes on the stand-in engine. The camera shows 1 world unit per pixel, world
+// (0,0) at the screen centre (512,384).
 using System;
 using System.Collections.Generic;
 using System.Linq;

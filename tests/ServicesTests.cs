@@ -1,4 +1,4 @@
-// Issue 5: store, ads, analytics, notifications, the app catalogue, the preload and the crypto helpers, run through the
+// Store, ads, analytics, notifications, the app catalogue, the preload and the crypto helpers, run through the
 // game's own code on the service stand-ins. A server is a small proxy on 127.0.0.1 that the runtime's proxy setting points at.
 using System;
 using System.Collections.Generic;
