@@ -123,7 +123,7 @@ public class LocationTests : EngineTest
 		return go;
 	}
 
-	// ---- 1. Location scene
+	// ---- Location scene
 
 	[Fact]
 	public void LocationPlacesPersonsRunsAutoActionsAndATapWalksToTheItemWhichIsDoneAwardedAndSaved ()
@@ -212,7 +212,7 @@ public class LocationTests : EngineTest
 		Assert.True (V (-400, -200) == Ezhik.transform.position);
 	}
 
-	// ---- 7. Person buttons and bag
+	// ---- Person buttons and bag
 
 	[Fact]
 	public void PersonButtonsSelectThePersonTheTapIsNoWalkAndADisabledPersonHandsOverTheSelection ()
@@ -271,7 +271,7 @@ public class LocationTests : EngineTest
 		Host.Run (0.2f);
 	}
 
-	// ---- 6. Help pointer
+	// ---- Help pointer
 
 	/// <summary>The scene's help arrow: the pointer with the person and tool hints under it.</summary>
 	ActionPointer Pointer ()
@@ -341,7 +341,7 @@ public class LocationTests : EngineTest
 		Assert.Equal (0, finger.GetComponent<MeshRenderer> ().material.color.a);
 	}
 
-	// ---- 3. Routes
+	// ---- Routes
 
 	[Fact]
 	public void RouteBuildsItsGraphFromIndexedMarkersAndFindsTheFewestHopPath ()
@@ -379,7 +379,7 @@ public class LocationTests : EngineTest
 		Assert.Equal (new[] { "a", "c", "d" }, Names (Node.GetPath (a, d)));
 	}
 
-	// ---- 2. Person
+	// ---- Person
 
 	[Fact]
 	public void PersonWalksTheNodesAtItsSpeedWithStepSoundsAndCallsBack ()
@@ -434,7 +434,7 @@ public class LocationTests : EngineTest
 		Assert.Equal (new[] { "GO", "FAIL", "IDLE" }, person.animator.TriggerLog);
 	}
 
-	// ---- 4. Items
+	// ---- Items
 
 	[Fact]
 	public void ItemsRestoreTheirStateFromSavedProgress ()
@@ -541,7 +541,7 @@ public class LocationTests : EngineTest
 		Assert.False (krosh.IsStunned ());
 	}
 
-	// ---- 5. Quest flow
+	// ---- Quest flow
 
 	[Fact]
 	public void QuestFlowFindsTheNextActionAndTheGateTowardIt ()

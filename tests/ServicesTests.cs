@@ -124,7 +124,7 @@ public class ServicesTests : EngineTest
 
 	static Proxy EchoServer () { return new Proxy (url => url == "http://server.example/echo.php" ? Encoding.ASCII.GetBytes ("1") : null); }
 
-	// ---- 1. in-app purchase -------------------------------------------------------------------------
+	// ---- in-app purchase ----------------------------------------------------------------------------
 
 	[Fact]
 	public void IAP_InitRegistersProducts_PurchaseEndsNullWhenStoreDeclines ()
@@ -229,7 +229,7 @@ public class ServicesTests : EngineTest
 		Assert.Equal (new[] { IAP.ID3 }, taps);
 	}
 
-	// ---- 2. ads -------------------------------------------------------------------------------------
+	// ---- ads ----------------------------------------------------------------------------------------
 
 	[Fact]
 	public void Ads_InitWithoutConfigUrl_WritesDefaultsEncrypted_CreatesProviders_ShowsBanner ()
@@ -399,7 +399,7 @@ public class ServicesTests : EngineTest
 		}
 	}
 
-	// ---- 3. analytics -------------------------------------------------------------------------------
+	// ---- analytics ----------------------------------------------------------------------------------
 
 	[Fact]
 	public void Flurry_SessionAndEvents_WithParameters ()
@@ -436,7 +436,7 @@ public class ServicesTests : EngineTest
 		Assert.False (flurry.SessionOpen);
 	}
 
-	// ---- 4. notifications ---------------------------------------------------------------------------
+	// ---- notifications ------------------------------------------------------------------------------
 
 	static DateTime At (UTNotifications.ScheduledNotification n) { return DateTime.Now.AddSeconds (n.triggerInSeconds); }
 
@@ -478,7 +478,7 @@ public class ServicesTests : EngineTest
 		Assert.InRange ((At (m.Scheduled[0]) - DateTime.Today.AddDays (1).AddHours (9)).TotalSeconds, -2, 1);
 	}
 
-	// ---- 5. other apps ------------------------------------------------------------------------------
+	// ---- other apps ---------------------------------------------------------------------------------
 
 	const string AppsXml = "<RecordApps><apps><RecordAppsData><app_id>app.one</app_id><icon_url>icon-one</icon_url></RecordAppsData>"
 		+ "<RecordAppsData><app_id>app.two</app_id><icon_url>icon-two</icon_url></RecordAppsData></apps></RecordApps>";
@@ -540,7 +540,7 @@ public class ServicesTests : EngineTest
 		Assert.Equal (5, GetApps ().Value[0].width);
 	}
 
-	// ---- 6. preload ---------------------------------------------------------------------------------
+	// ---- preload ------------------------------------------------------------------------------------
 
 	static GooglePlayPreload Preload (List<string> loaded)
 	{
@@ -577,7 +577,7 @@ public class ServicesTests : EngineTest
 		Assert.Equal (new[] { "start" }, loaded);
 	}
 
-	// ---- 7. crypto helpers --------------------------------------------------------------------------
+	// ---- crypto helpers -----------------------------------------------------------------------------
 
 	[Fact]
 	public void Crypto_Rijndael256_EncryptsAndDecrypts ()
