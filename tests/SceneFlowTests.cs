@@ -87,7 +87,7 @@ public class SceneFlowAccountTests : SceneFlowTest
 	static void NextRun () => SetStatic (typeof (ACCOUNT), "_record", null);
 
 	[Fact]
-	public void Job1_AccountIsCreatedSavedEncryptedAndLoadedOnTheNextRun ()
+	public void AccountIsCreatedSavedEncryptedAndLoadedOnTheNextRun ()
 	{
 		string file = Path.Combine (dataPath, "0-account.xml");
 		Assert.False (File.Exists (file));
@@ -194,7 +194,7 @@ public class SceneFlowLocalizationTests : SceneFlowTest
 	static string Loc (string key) => RecordLocalization.getStringLoc (key).getString ();
 
 	[Fact]
-	public void Job2_BuiltInStringsFollowTheLanguageAndAnUnknownKeyShowsItself ()
+	public void BuiltInStringsFollowTheLanguageAndAnUnknownKeyShowsItself ()
 	{
 		Assert.Equal ("ЗАГРУЗКА...", Loc ("loading"));
 		ACCOUNT.SetLanguage (Language.English);
@@ -220,7 +220,7 @@ public class SceneFlowLocalizationTests : SceneFlowTest
 public class SceneFlowSceneSwitchTests : SceneFlowTest
 {
 	[Fact]
-	public void Job3_ARunningGameFadesOutFirstALockedLocationGoesToPurchaseAndAnUnknownIdToMain ()
+	public void ARunningGameFadesOutFirstALockedLocationGoesToPurchaseAndAnUnknownIdToMain ()
 	{
 		foreach (string level in new[] { "scene-pinhome", "purchase" }) scenes[level] = () => Add<Game> ("game");
 		Boot ();
@@ -290,7 +290,7 @@ public class SceneFlowSceneSwitchTests : SceneFlowTest
 public class SceneFlowGameTests : SceneFlowTest
 {
 	[Fact]
-	public void Job4_AGameFindsItsLocationStaysFrozenUnderTheFadeThenGoes ()
+	public void AGameFindsItsLocationStaysFrozenUnderTheFadeThenGoes ()
 	{
 		ACCOUNT.SetMusicState (false);
 		MessageProbe probe = null;
@@ -383,7 +383,7 @@ public class SceneFlowGameTests : SceneFlowTest
 public class SceneFlowDarknessTests : SceneFlowTest
 {
 	[Fact]
-	public void Job5_DarknessFadesOverItsTimeCallsBackAndHides ()
+	public void DarknessFadesOverItsTimeCallsBackAndHides ()
 	{
 		Boot ();
 		Darkness d = Darkness.DARKNESS;
@@ -451,7 +451,7 @@ public class SceneFlowDarknessTests : SceneFlowTest
 public class SceneFlowStartScreenTests : SceneFlowTest
 {
 	[Fact]
-	public void Job6_StartClosesOnceAndOpensTheIntro ()
+	public void StartClosesOnceAndOpensTheIntro ()
 	{
 		scenes["start"] = () => Add<GameStart> ("game");
 		Boot ();
@@ -510,7 +510,7 @@ public class SceneFlowMainScreenTests : SceneFlowTest
 	bool FailShown => main.menuFail.gameObject.activeSelf;
 
 	[Fact]
-	public void Job7_MainShowsLocationsNewestFirstScrollsRoundAndOpensATappedOne ()
+	public void MainShowsLocationsNewestFirstScrollsRoundAndOpensATappedOne ()
 	{
 		foreach (string id in new[] { "loc_device", "loc_pinhome", "loc_svalka" }) ACCOUNT.SetCurrentLocationId (id);
 		OpenMain ();
@@ -622,7 +622,7 @@ public class SceneFlowPurchaseScreenTests : SceneFlowTest
 	}
 
 	[Fact]
-	public void Job8_AnAdUnlocksALockedLocationButNotPastTheLimit ()
+	public void AnAdUnlocksALockedLocationButNotPastTheLimit ()
 	{
 		OpenLocked (LOCATIONS.GetRecordLocation (ACCOUNT.FREE_LEVELS_COUNTS.Last ()).id);
 		Assert.False (iap.buttonAds.activeSelf);
@@ -692,7 +692,7 @@ public class SceneFlowVideoScreenTests : SceneFlowTest
 	}
 
 	[Fact]
-	public void Job9_TheIntroPlaysItsLengthAndASecondThenTheLocationOpens ()
+	public void TheIntroPlaysItsLengthAndASecondThenTheLocationOpens ()
 	{
 		Boot ();
 		ROOT.OpenCurrentLocation ();
@@ -733,7 +733,7 @@ public class SceneFlowHudTests : SceneFlowTest
 	}
 
 	[Fact]
-	public void Job10_PersonButtonsFollowTheAccountATapSelectsTheBagOpensUnlessLocked ()
+	public void PersonButtonsFollowTheAccountATapSelectsTheBagOpensUnlessLocked ()
 	{
 		ACCOUNT.AddActionCompleted ("action-intro");
 		Interface hud = Hud ();
@@ -799,7 +799,7 @@ public class SceneFlowHudTests : SceneFlowTest
 public class SceneFlowMenuTests : SceneFlowTest
 {
 	[Fact]
-	public void Job11_MenusRunOkOrCancelAndCloseAndOnesOpenedByNameAreDestroyed ()
+	public void MenusRunOkOrCancelAndCloseAndOnesOpenedByNameAreDestroyed ()
 	{
 		Menu menu = null;
 		scenes["scene-device"] = () => menu = Add<Menu> ("menu", Add<Game> ("game"), false);
