@@ -770,7 +770,7 @@ public class PresentationScreenTests : PresentationTest
 	public void CanvasScalerFitsTheScreenAndTheBanner ()
 	{
 		RectTransform rect = null;
-		Make<CanvasScaler> ("canvas", c => { rect = (RectTransform)c.gameObject.AddComponent<RectTransform> (); rect.sizeDelta = new Vector2 (1024, 768); });
+		Make<CanvasScaler> ("canvas", c => { rect = c.gameObject.AddComponent<RectTransform> (); rect.sizeDelta = new Vector2 (1024, 768); });
 		Host.Step ();
 		Assert.Equal (new Vector2 (1024, 768), rect.sizeDelta);
 		Host.SetScreen (2048, 768);
