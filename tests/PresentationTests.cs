@@ -1,4 +1,4 @@
-// Text, sprites, sound and the controls, each job through the game's own classes on the stand-in engine.
+// Text, sprites, sound and the controls, each through the game's own classes on the stand-in engine.
 // Scene objects are built as a scene holds them (Host.Build sets their fields before Awake).
 using System;
 using System.Collections.Generic;
