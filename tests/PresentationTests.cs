@@ -1,4 +1,4 @@
-// Issue 6: text, sprites, sound and the controls, each job through the game's own classes on the stand-in engine.
+// Text, sprites, sound and the controls, each through the game's own classes on the stand-in engine.
 // Scene objects are built as a scene holds them (Host.Build sets their fields before Awake).
 using System;
 using System.Collections.Generic;
@@ -770,7 +770,7 @@ public class PresentationScreenTests : PresentationTest
 	public void CanvasScalerFitsTheScreenAndTheBanner ()
 	{
 		RectTransform rect = null;
-		Make<CanvasScaler> ("canvas", c => { rect = (RectTransform)c.gameObject.AddComponent<RectTransform> (); rect.sizeDelta = new Vector2 (1024, 768); });
+		Make<CanvasScaler> ("canvas", c => { rect = c.gameObject.AddComponent<RectTransform> (); rect.sizeDelta = new Vector2 (1024, 768); });
 		Host.Step ();
 		Assert.Equal (new Vector2 (1024, 768), rect.sizeDelta);
 		Host.SetScreen (2048, 768);
