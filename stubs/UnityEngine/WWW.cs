@@ -9,11 +9,13 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	/// <summary>Starts at once on a background thread; keepWaiting stays true (isDone false) until the answer is in.
+	/// <summary>Starts at once on a background thread; keepWaiting stays true (isDone false) until the answer is in, and at
+	/// least until the frame after the one it started in, as Unity's download is seen done only between frames.
 	/// error is null on success, else the exception message or "&lt;code&gt; &lt;reason&gt;" for an HTTP error status.</summary>
 	public class WWW : CustomYieldInstruction
 	{
-		volatile bool done;
+		volatile bool fetched;
+		readonly int startFrame = Time.frameCount;
 		byte[] data;
 		string failure;
 
@@ -30,6 +32,8 @@ namespace UnityEngine
 
 		/// <summary>No cache: the same as new WWW(url).</summary>
 		public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
+
+		bool done => fetched && Time.frameCount > startFrame;
 
 		public bool isDone => done;
 		public override bool keepWaiting => !done;
@@ -77,7 +81,7 @@ namespace UnityEngine
 				}
 			}
 			catch (Exception e) { failure = e.Message; }
-			done = true;
+			fetched = true;
 		}
 
 		void Read(HttpWebResponse resp)
